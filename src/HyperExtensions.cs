@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Random helpers for arrays and lists.
+/// </summary>
+public static class HyperExtensions
+{
+    /// <summary>
+    /// Fisher-Yates shuffle in place.
+    /// </summary>
+    public static void Shuffle<T>(this IList<T> list)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = UnityEngine.Random.Range(0, i + 1);
+            T temp = list[i];
+            list[i] = list[j];
+            list[j] = temp;
+        }
+    }
+
+    /// <summary>
+    /// A uniformly random element; throws on an empty list.
+    /// </summary>
+    public static T Random<T>(this IList<T> list)
+    {
+        if (list.Count == 0)
+        {
+            throw new InvalidOperationException("Random on an empty list");
+        }
+        return list[UnityEngine.Random.Range(0, list.Count)];
+    }
+}
