@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// Console start: builds the scene, then runs one command a line from standard input or from a file
+    /// named on the command line. Option --prefs DIR names the PlayerPrefs folder (default ./prefs).
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string prefs = "prefs", file = null;
+            for (int i = 0; i < args.Length; i++)
+                if (args[i] == "--prefs" && i + 1 < args.Length) prefs = args[++i];
+                else file = args[i];
+            TextReader input = file != null ? new StreamReader(file) : Console.In;
+            var host = GameHost.Start(prefs, Console.Out);
+            string line;
+            while (!Engine.QuitRequested && (line = input.ReadLine()) != null) host.Run(line);
+            return 0;
+        }
+    }
+
+    /// <summary>
+    /// The engine's part: loads the scene and runs frames at the fixed simulated step between commands.
+    /// Everything printed (game logs and command results) goes to the output and is returned by Run.
+    /// </summary>
+    public partial class GameHost
+    {
+        readonly StringBuilder captured = new StringBuilder();
+        TextWriter output;
+
+        public SceneBuilder Scene { get; private set; }
+
+        public static GameHost Start(string prefsFolder, TextWriter output)
+        {
+            var host = new GameHost { output = output };
+            Engine.Reset();
+            Engine.Log = new Tee(host);
+            Directory.CreateDirectory(prefsFolder);
+            PlayerPrefs.SetFolder(prefsFolder);
+            Engine.BeginSceneLoad();
+            host.Scene = new SceneBuilder();
+            host.Scene.Build();
+            Engine.EndSceneLoad();
+            Engine.Frame();
+            Engine.Frame();
+            return host;
+        }
+
+        /// <summary>Runs one command line and returns what it printed.</summary>
+        public string Run(string commandLine)
+        {
+            captured.Clear();
+            var words = commandLine.Split(' ', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            if (words.Length > 0 && !words[0].StartsWith("#"))
+            {
+                try { Execute(words); }
+                catch (Exception e) { Print("error: " + e); }
+            }
+            return captured.ToString();
+        }
+
+        void Print(string line) => Engine.Log.WriteLine(line);
+
+        sealed class Tee : TextWriter
+        {
+            readonly GameHost host;
+            public Tee(GameHost host) => this.host = host;
+            public override Encoding Encoding => Encoding.UTF8;
+            public override void Write(char value) { host.output.Write(value); host.captured.Append(value); }
+            public override void Write(string value) { host.output.Write(value); host.captured.Append(value); }
+        }
+    }
+}
