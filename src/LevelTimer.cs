@@ -35,7 +35,7 @@ public class LevelTimer : MonoBehaviour
         this.ResetScale();
         // Paused time lasts 5 seconds of the Timer class; a shield pickup clears the pause
         // straight away through CancelTimerEarly.
-        Timer.In(5.0f, new Timer.Callback(UnpauseTimer), this.timerPaused);
+        this.timerPaused = Timer.In(5.0f, new Timer.Callback(UnpauseTimer), this.timerPaused);
     }
 
     void CancelTimerEarly()
@@ -45,6 +45,7 @@ public class LevelTimer : MonoBehaviour
             sprite.color = Color.white;
         }
         TimerDisplayText.color = Color.black;
+        if (timerPaused != null) timerPaused.Cancel();
         timerPaused = null;
         this.Pause = false;
 
