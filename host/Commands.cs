@@ -21,7 +21,7 @@ namespace Host
         };
 
         static readonly string[] ScreenFields = { "SplashScreen", "MainMenu", "MenuGeneric", "CharacterSelection", "InGame", "InGamePassive",
-            "InGameContinue", "InGameDeath", "levelComplete", "Overworld", "TimerTextDisplay", "gatchaScreen", "PauseDisplay" };
+            "InGameContinue", "InGameDeath", "levelComplete", "Overworld", "TimerTextDisplay", "gatchaScreen", "PauseDisplay", "Dailyreward" };
 
         void Execute(string[] words)
         {
@@ -83,10 +83,10 @@ namespace Host
             if (button != null)
             {
                 var collider = target.GetComponent<Collider>();
-                if (collider != null && !collider.enabled) Print($"tap {name}: button is disabled");
-                else button.SimulateClick();
+                bool live = button.enabled && (collider == null || collider.enabled);
+                if (live) button.SimulateClick();
                 Engine.Frame();
-                if (collider == null || collider.enabled) Print($"tap {name}: clicked");
+                Print($"tap {name}: {(live ? "clicked" : "button is disabled")}");
                 return;
             }
             Camera camera = Scene.MainCamera;
@@ -127,6 +127,14 @@ namespace Host
             Engine.Frame();
         }
 
+        /// <summary>The continue and death overlays stay active off-screen while their behaviour is off.</summary>
+        static bool Parked(Component c)
+        {
+            var continueOverlay = c.GetComponentInParent<ContinueOverlay>();
+            var deathOverlay = c.GetComponentInParent<DeathOverlay>();
+            return continueOverlay != null && !continueOverlay.enabled || deathOverlay != null && !deathOverlay.enabled;
+        }
+
         void Show()
         {
             var menu = Scene.Menu;
@@ -143,13 +151,14 @@ namespace Host
             screens.AddRange(Object.FindObjectsOfType<PopUpPanel>().Where(p => p.DisplayPanel.activeInHierarchy).Select(p => p.DisplayPanel.name));
             Print("screens: " + string.Join(", ", screens));
             foreach (var text in Object.FindObjectsOfType<tk2dTextMesh>())
-                if (!string.IsNullOrEmpty(text.text) && !text.transform.IsChildOf(map) && !text.transform.IsChildOf(Scene.Levels.transform))
+                if (!string.IsNullOrEmpty(text.text) && !text.transform.IsChildOf(map) && !text.transform.IsChildOf(Scene.Levels.transform) && !Parked(text))
                     Print($"  {text.name}: {text.text.Replace("\n", " / ")}");
 
             var d = UserDetails.playerdetails;
             Print($"player: coins {d.Currency}, shields {d.amountOfShields}, stars {d.totalStars}, highscore {d.Highscore}, " +
                   $"arcade highscore {d.ArcadeHighscore}, highest level {d.HighestLevel}, score {Scene.Game.sessionStats.score}" +
-                  (UserDetails.ARCADEMODE ? $", arcade level {UserDetails.ArcadeLevel}, arcade score {UserDetails.ArcadeScore}" : ""));
+                  (UserDetails.ARCADEMODE ? $", arcade level {UserDetails.ArcadeLevel}, arcade score {UserDetails.ArcadeScore}" : "") +
+                  $", music {(UserDetails.MusicOn ? "on" : "off")}, sound {(UserDetails.AudioOn ? "on" : "off")}");
 
             if (state == MenuManager.MenuStateEnum.Overworld)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -40,6 +41,7 @@ namespace Host
         {
             var host = new GameHost { output = output };
             Engine.Reset();
+            DropDeadHandlers();
             Engine.Log = new Tee(host);
             Directory.CreateDirectory(prefsFolder);
             PlayerPrefs.SetFolder(prefsFolder);
@@ -50,6 +52,23 @@ namespace Host
             Engine.Frame();
             Engine.Frame();
             return host;
+        }
+
+        /// <summary>
+        /// Removes handlers of destroyed objects from the game's static events, so a restart in the same
+        /// process (tests) does not keep the previous session's listeners, as a fresh app start would not.
+        /// </summary>
+        static void DropDeadHandlers()
+        {
+            foreach (var type in typeof(GameManager).Assembly.GetTypes())
+                if (!type.ContainsGenericParameters)
+                    foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                        if (!f.IsInitOnly && f.GetValue(null) is Delegate d)
+                        {
+                            foreach (var h in d.GetInvocationList())
+                                if (h.Target is UnityEngine.Object o && o == null) d = Delegate.Remove(d, h);
+                            f.SetValue(null, d);
+                        }
         }
 
         /// <summary>Runs one command line and returns what it printed.</summary>

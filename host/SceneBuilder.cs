@@ -322,8 +322,9 @@ namespace Host
             Score("ShieldCount", inGame.transform, ScoreDisplay.ScoreTypeEnum.AmountOfShields);
             Score("Score", inGame.transform, ScoreDisplay.ScoreTypeEnum.In_Game_Score);
             Score("HighScore", inGame.transform, ScoreDisplay.ScoreTypeEnum.In_Game_Highscore);
-            var multiplier = Obj("CoinMultiplier", inGame.transform, false);
-            Text("MultiplierText", multiplier.transform);
+            // The badge text sits on the badge itself: MenuManager reads it while InGame is still hidden.
+            var multiplier = Text("CoinMultiplier", inGame.transform).gameObject;
+            multiplier.SetActive(false);
             var getReady = Text("GetReadyText", inGame.transform, "GET READY!");
             var complete = Text("CompleteText", inGame.transform);
             getReady.gameObject.SetActive(false);

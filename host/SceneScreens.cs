@@ -105,7 +105,7 @@ namespace Host
             var co = Comp<ContinueOverlay>("ContinueOverlay", parent);
             co.enabled = false;
             Transform cont = At(Node("ContinuePanel", co.transform), -28f), coin = At(Node("ContinueCoinPanel", co.transform), -28f, -3f), ad = At(Node("ContinueAdPanel", co.transform), -28f, -6f);
-            SetAll(co, "CountDownDisplay", Text("ContinueCountdown", cont, "11"), "BannerText", Text("ContinueBanner", cont, "CONTINUE?"),
+            SetAll(co, "CountDownDisplay", Text("ContinueCountdown", cont), "BannerText", Text("ContinueBanner", cont),
                 "ContinueCollider", Btn("ContinuePayButton", coin, co, "PayCoins").GetComponent<Collider>(), "ButtonText", Text("ContinuePrice", coin),
                 "AdCollider", Btn("ContinueAdButton", ad, co, "ShowAdvert").GetComponent<Collider>(),
                 "ContinueCosts", new[] { 50, 100, 200 }, "gameManager", Game, "ContinuePanel", cont.gameObject, "AdvertPanel", ad.gameObject, "CoinPanel", coin.gameObject);
@@ -120,8 +120,10 @@ namespace Host
             SetAll(d, "RewardText", Text("DeathRewardText", ach), "RewardText2", Text("DeathRewardText2", ach), "AchievementPanel", ach.gameObject,
                 "AchievementText", Text("DeathAchievementText", ach), "ClaimButton", Btn("DeathClaimButton", ach, d, "ClaimReward"),
                 "IAPPanel", iap.gameObject, "IAPButton", Btn("DeathDoubleCoinsButton", iap, d, "IAPPressed"), "IAPText", Text("DeathDoubleCoinsOwned", iap, "PURCHASED"),
-                "EarnCoins", earn.gameObject, "EarnCoinsText", Text("DeathEarnText", earn), "audiosrc", Add<AudioSource>(d.gameObject));
+                "EarnCoins", earn.gameObject, "EarnCoinsText", Text("DeathEarnText", earn));
+            FillAudio(d);
             Btn("DeathEarnButton", earn, d, "ShowAdvert");
+            d.IAPText.gameObject.SetActive(false);
             Set(Menu, "InGameDeath", d);
         }
 
@@ -142,9 +144,8 @@ namespace Host
             var hs = Comp<ScorePulse>("HighScorePulse", arcadeD);
             hs.ScoreToScale = Node("HighScoreScale", hs.transform);
             var puzzle = Comp<PuzzleAnimation>("PuzzleAnimation", t);
-            SetAll(puzzle, "audiosource", Add<AudioSource>(puzzle.gameObject),
-                "PuzzlePieces", Many(8, i => At(Sprite("PuzzlePiece" + i, puzzle.transform).transform, i - 3.5f, -10f)).ToList(),
-                "PuzzlePiecesEnd", Many(8, i => At(Node("PuzzlePieceEnd" + i, puzzle.transform), i % 4 - 1.5f, i / 4)).ToList());
+            FillAudio(SetAll(puzzle, "PuzzlePieces", Many(8, i => At(Sprite("PuzzlePiece" + i, puzzle.transform).transform, i - 3.5f, -10f)).ToList(),
+                "PuzzlePiecesEnd", Many(8, i => At(Node("PuzzlePieceEnd" + i, puzzle.transform), i % 4 - 1.5f, i / 4)).ToList()));
             var stars = Node("Stars", normal);
             SetAll(lc, "mainCamera", MainCamera, "arcadeButtons", arcade.gameObject, "bonusButtons", bonus.gameObject, "completeButtons", complete.gameObject,
                 "failedButtons", failed.gameObject, "nextButton", next,
@@ -158,8 +159,8 @@ namespace Host
                 "objectives", Many(3, i => Sprite("ObjectiveIcon" + i, normal)), "smallS", Obj("TimeObjectiveMark", normal),
                 "objectiveText", Many(3, i => Text("ObjectiveText" + i, normal)), "puzzleAnim", puzzle,
                 "GameStartPopUp", Get(Game, "GameStartPopUp"), "CoinParticle", scrCoinFx, "CoinParticle2", scrCoinFx2,
-                "coinParticleAttractor", scrAttract1, "coinParticleAttractor2", scrAttract2, "audiosource", Add<AudioSource>(lc.gameObject),
-                "celebrationAudioSource", Add<AudioSource>(hs.gameObject), "starGameObject", stars.gameObject);
+                "coinParticleAttractor", scrAttract1, "coinParticleAttractor2", scrAttract2, "starGameObject", stars.gameObject);
+            FillAudio(lc);
             Set(Menu, "levelComplete", lc);
             Set(Game, "levelComplete", lc);
         }
@@ -219,9 +220,9 @@ namespace Host
                 "nameText", Text("CharacterNameText", cs), "bonusText", Text("CharacterBonusText", cs), "priceText", Text("CharacterPriceText", buy.transform),
                 "unlockText", Text("CharacterUnlockText", buy.transform), "playButton", Btn("CharacterPlayButton", cs, ui, "PlayButton"), "buyButton", buy,
                 "buyColourCycle", Add<ColourCycle>(buy), "disabledButton", Obj("CharacterComingSoonButton", cs), "starIcon", Obj("CharacterStarIcon", buy.transform),
-                "coinIcon", Obj("CharacterCoinIcon", buy.transform), "audioScrollSource", Add<AudioSource>(ui.gameObject), "audioError", Clip("Error"),
-                "audioScroll", Clip("Scroll"), "audioUnlock", Clip("Unlock"), "audioUnlockFireworks", Clip("UnlockFireworks"),
+                "coinIcon", Obj("CharacterCoinIcon", buy.transform),
                 "characterPrefab", slot.GetComponent<CharacterSelectionCharacter>(), "unlockParticles", Fx("UnlockParticles"));
+            FillAudio(ui);
             Set(Menu, "CharacterSelection", cs.gameObject);
             // Slots and the gacha prize read each character's sprite collection and animation library.
             foreach (var c in Characters.characters.Where(c => c.SpriteCollection == null))
@@ -254,13 +255,12 @@ namespace Host
                 "prizeText", Text("GatchaPrizeText", t), "payText", Text("GatchaPayText", pull.transform, "PAY").gameObject,
                 "redeemText", Text("GatchaRedeemText", pull.transform, "REDEEM").gameObject, "freeText", Text("GatchaFreeText", pull.transform, "FREE").gameObject,
                 "timerText", Text("GatchaTimerText", t), "character", prize, "shield", Obj("GatchaShieldPrize", t, false), "coin", Obj("GatchaCoinPrize", t, false),
-                "button", pull, "source1", Add<AudioSource>(g), "source2", Add<AudioSource>(bomb.gameObject), "prizeWinAudioClip", Clip("PrizeWin"),
-                "overlay", Comp<Animator>("GatchaOverlay", t));
+                "button", pull, "overlay", Comp<Animator>("GatchaOverlay", t));
+            FillAudio(gm);
             BackKey(Btn("GatchaCloseButton", t, gm, "AttemptClose"));
             JsonUtility.FromJsonOverwrite(Json("prizes.json"), helper);
             JsonUtility.FromJsonOverwrite(Json("prizes.json"), gm);
-            foreach (var c in Characters.characters ?? new CharacterManager.Character[0])
-                if (c.GatchaOnly && !gm.charactersInGatcha.Contains(c.CharacterID)) gm.charactersInGatcha.Add(c.CharacterID);
+            gm.charactersInGatcha = gm.charactersInGatcha.Union(Characters.characters.Where(c => c.GatchaOnly).Select(c => c.CharacterID)).ToList();
             // The machine's animation raised Explode and GeneratePrize as events after "blow".
             anim.OnTrigger += trigger =>
             {
@@ -283,9 +283,9 @@ namespace Host
             pulse.ScoreToScale = pulse.transform;
             SetAll(dr, "ExplosionParticle", scrBoomFx, "CoinParticle", scrCoinFx, "CoinParticle2", scrCoinFx2,
                 "BombObject", Btn("DailyBombButton", t, dr, "ClaimReward"), "RewardText", Text("DailyRewardText", t),
-                "audiosource", Add<AudioSource>(dr.gameObject), "SecondaryAudioSource", Add<AudioSource>(pulse.gameObject),
                 "PlayButton", Btn("DailyContinueButton", t, Menu, "HideDailyReward"), "ScorePulse", Add<BonusScorePulse>(pulse.gameObject),
                 "coinParticleAttractor", scrAttract1, "coinParticleAttractor2", scrAttract2);
+            FillAudio(dr);
             Set(Menu, "Dailyreward", dr);
 
             var b = Button("DailyRewardButton", main, null, "OnButtonPress");
@@ -313,17 +313,16 @@ namespace Host
             var coins = Btn("CoinBoostBuyCoinsButton", bp, Menu, "PurchaseCoins");
             var price = Add<InAppPurchasePriceDisplay>(coins);
             price.Product = "OneThousandCoins"; price.displayText = Text("CoinBoostCoinsPrice", coins.transform);
-            Btn("CoinBoostBoomBankButton", bp, Menu, "PurchaseBoomBank");
             BackKey(Btn("CoinBoostCloseButton", bp, boostPopup, "ClosePanelPressed"));
             SetAll(boost, "IAPButton", Btn("CoinBoostDoubleCoinsButton", bp, boost, "IAPPressed"), "IAPText", Text("CoinBoostDoubleCoinsText", bp, "DOUBLE COINS").gameObject,
                 "IAPPurchased", Obj("CoinBoostDoubleCoinsOwned", bp, false), "AdsButton", Add<tk2dSprite>(ads.gameObject), "AdsText", Text("CoinBoostOfferwallText", ads.transform, "FREE COINS"),
-                "audiosrc", Add<AudioSource>(bp.gameObject), "audiosrc2", Add<AudioSource>(ads.gameObject), "CoinParticle", scrCoinFx, "CoinParticle2", scrCoinFx2,
+                "CoinParticle", scrCoinFx, "CoinParticle2", scrCoinFx2,
                 "coinParticleAttractor", scrAttract1, "coinParticleAttractor2", scrAttract2);
+            FillAudio(boost);
             Btn("CoinBoostButton", main, boostPopup, "OpenPanelPressed");
 
             var bank = Btn("BoomBankButton", main, Menu, "PurchaseBoomBank");
             var fb = Btn("FacebookButton", main, Menu, "BeginFacebookConnection");
-            Btn("BuyCoinsButton", main, Menu, "PurchaseCoins");
             Btn("RestorePurchasesButton", main, Menu, "RestorePurchasesPressed");
             Btn("BuyShieldsButton", main, Menu, "BuyShields");
             Btn("LeaderboardButton", main, Menu, "HighscoresPressed");
