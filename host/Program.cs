@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -41,7 +42,7 @@ namespace Host
         {
             var host = new GameHost { output = output };
             Engine.Reset();
-            DropDeadHandlers();
+            ResetStatics();
             Engine.Log = new Tee(host);
             Directory.CreateDirectory(prefsFolder);
             PlayerPrefs.SetFolder(prefsFolder);
@@ -54,21 +55,22 @@ namespace Host
             return host;
         }
 
+        static Dictionary<FieldInfo, object> firstStatics;
+
         /// <summary>
-        /// Removes handlers of destroyed objects from the game's static events, so a restart in the same
-        /// process (tests) does not keep the previous session's listeners, as a fresh app start would not.
+        /// A start is a fresh app start: the game's static fields (flags, singletons, event listeners) go
+        /// back to the values they had at the first start in this process (tests restart in one process).
         /// </summary>
-        static void DropDeadHandlers()
+        static void ResetStatics()
         {
+            bool first = firstStatics == null;
+            if (first) firstStatics = new Dictionary<FieldInfo, object>();
             foreach (var type in typeof(GameManager).Assembly.GetTypes())
                 if (!type.ContainsGenericParameters)
-                    foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                        if (!f.IsInitOnly && f.GetValue(null) is Delegate d)
-                        {
-                            foreach (var h in d.GetInvocationList())
-                                if (h.Target is UnityEngine.Object o && o == null) d = Delegate.Remove(d, h);
-                            f.SetValue(null, d);
-                        }
+                    foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsInitOnly && !f.IsLiteral)
+                            if (first) firstStatics[f] = f.GetValue(null);
+                            else f.SetValue(null, firstStatics[f]);
         }
 
         /// <summary>Runs one command line and returns what it printed.</summary>

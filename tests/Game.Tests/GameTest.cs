@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of the tests: starts the host's scene on a fresh PlayerPrefs folder and drives it with the
+/// host's own commands.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string Prefs = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+    protected readonly StringWriter Output = new StringWriter();
+    protected GameHost Game;
+
+    /// <summary>Starts (or restarts) the game; with seenTutorial the first run skips the tutorial.</summary>
+    protected GameHost Start(bool seenTutorial = true)
+    {
+        if (seenTutorial && !File.Exists(Path.Combine(Prefs, "PlayerPrefs.txt"))) {
+            PlayerPrefs.SetFolder(Prefs);
+            PlayerPrefs.SetInt("TutorialShown", 1);
+            PlayerPrefs.Save();
+        }
+        return Game = GameHost.Start(Prefs, Output);
+    }
+
+    /// <summary>Runs the commands in order and returns what they printed.</summary>
+    protected string Run(params string[] commands)
+    {
+        string printed = "";
+        foreach (string command in commands) {
+            printed += Game.Run(command);
+        }
+        return printed;
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        if (Directory.Exists(Prefs)) {
+            Directory.Delete(Prefs, true);
+        }
+    }
+}
