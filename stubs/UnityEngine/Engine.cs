@@ -55,8 +55,9 @@ namespace UnityEngine
             foreach (var co in coroutines.ToArray()) if (!co.done && co.startFrame != FrameCount && co.Ready) co.Step();
             coroutines.RemoveAll(co => co.done);
             foreach (var c in Live()) if (c.started && c.onEnabled) Send(c, "LateUpdate");
-            Physics.CheckTriggers();
+            // Destroyed objects are gone before the physics step, as in Unity (triggers run before the next Update).
             foreach (var d in doomed.ToArray()) if (d.at <= Time.Scaled + 1e-6) { doomed.Remove(d); DestroyNow(d.obj); }
+            Physics.CheckTriggers();
             Input.EndFrame();
         }
 
