@@ -28,6 +28,23 @@ public abstract class GameTest : IDisposable
         return Game = GameHost.Start(Prefs, Output);
     }
 
+    /// <summary>Saves the given PlayerPrefs (tutorial seen), starts the game and waits past the splash.</summary>
+    protected void StartWith(params (string key, object value)[] prefs)
+    {
+        PlayerPrefs.SetFolder(Prefs);
+        PlayerPrefs.SetInt("TutorialShown", 1);
+        foreach (var (key, value) in prefs) {
+            if (value is string text) {
+                PlayerPrefs.SetString(key, text);
+            } else {
+                PlayerPrefs.SetInt(key, (int)value);
+            }
+        }
+        PlayerPrefs.Save();
+        Start();
+        Run("wait 5");
+    }
+
     /// <summary>Runs the commands in order and returns what they printed.</summary>
     protected string Run(params string[] commands)
     {

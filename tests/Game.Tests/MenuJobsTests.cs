@@ -11,19 +11,6 @@ public class MenuJobsTests : GameTest
 {
     static Details D => UserDetails.playerdetails;
 
-    /// <summary>Starts on fresh prefs holding the given keys (tutorial seen) and waits past the splash.</summary>
-    void StartWith(params (string key, object value)[] prefs)
-    {
-        PlayerPrefs.SetFolder(Prefs);
-        PlayerPrefs.SetInt("TutorialShown", 1);
-        foreach (var (key, value) in prefs)
-            if (value is int i) PlayerPrefs.SetInt(key, i);
-            else PlayerPrefs.SetString(key, (string)value);
-        PlayerPrefs.Save();
-        Start();
-        Run("wait 5");
-    }
-
     /// <summary>Plays bonus level 1 (needs HighestLevel 5): one swipe, then the 15 s timer ends on the result screen.</summary>
     void PlayBonusToResult()
     {

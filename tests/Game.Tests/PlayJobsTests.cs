@@ -10,19 +10,6 @@ public class PlayJobsTests : GameTest
 {
     State MenuState => MenuManager.Instance.MenuState;
 
-    /// <summary>Saves the given PlayerPrefs (tutorial seen), starts the game and waits past the splash.</summary>
-    void StartWith(params (string key, object value)[] prefs)
-    {
-        PlayerPrefs.SetFolder(Prefs);
-        PlayerPrefs.SetInt("TutorialShown", 1);
-        foreach (var (key, value) in prefs)
-            if (value is string text) PlayerPrefs.SetString(key, text);
-            else PlayerPrefs.SetInt(key, (int)value);
-        PlayerPrefs.Save();
-        Start();
-        Run("wait 4");
-    }
-
     /// <summary>Map, tap a story level, PLAY on its start panel once the level is built.</summary>
     void PlayStory(int level = 1) => Run("tap Map", "tap Level-" + level, "wait 3", "tap LevelPlay");
 

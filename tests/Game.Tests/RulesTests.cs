@@ -17,8 +17,7 @@ public class RulesTests : GameTest
     /// <summary>Starts the game and waits out the splash until the main menu takes input.</summary>
     void Boot()
     {
-        Start();
-        Run("wait 5");
+        StartWith();
         Assert.Equal(MenuManager.MenuStateEnum.Menu_Main, Scene.Menu.MenuState);
     }
 
