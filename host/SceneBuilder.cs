@@ -88,11 +88,11 @@ namespace Host
             return r;
         }
 
-        /// <summary>Gives every unset AudioClip field a blank clip and every unset AudioSource field its own source.</summary>
+        /// <summary>Gives every unset serialized AudioClip field a blank clip and every unset serialized AudioSource field its own source.</summary>
         void FillAudio(Component c)
         {
             for (var t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (var f in t.GetFields(All))
+                foreach (var f in t.GetFields(All).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField))))
                     if (f.GetValue(c) == null && f.FieldType == typeof(AudioClip)) f.SetValue(c, Clip(f.Name));
                     else if (f.GetValue(c) == null && f.FieldType == typeof(AudioSource)) f.SetValue(c, Add<AudioSource>(c.gameObject));
         }
@@ -138,7 +138,7 @@ namespace Host
             SetAll(Menu, "GamePaused", false, "shieldCost", 100, "numberOfShieldsToBuy", 3);
 
             var musicGo = Obj("MusicManager", null);
-            Add<AudioSource>(musicGo);
+            Add<AudioSource>(musicGo).clip = Clip("Music");
             Music = Add<MusicManager>(musicGo);
             Set(Music, "sfxSource", Add<AudioSource>(Obj("SFX", musicGo.transform)));
             FillAudio(Music);

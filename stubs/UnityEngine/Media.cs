@@ -13,13 +13,14 @@ namespace UnityEngine
         public float volume = 1f, pitch = 1f;
         public bool mute, loop;
         public bool isPlaying { get; private set; }
+        public AudioClip lastOneShot; // stand-in only: the last clip given to PlayOneShot
         bool paused;
 
         public void Play() { isPlaying = clip != null; paused = false; }
         public void Stop() => isPlaying = paused = false;
-        public void Pause() { paused = isPlaying; isPlaying = false; }
+        public void Pause() { paused |= isPlaying; isPlaying = false; }
         public void UnPause() { isPlaying |= paused; paused = false; }
-        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip) => lastOneShot = clip;
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }
 

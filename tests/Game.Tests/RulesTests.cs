@@ -291,4 +291,107 @@ public class RulesTests : GameTest
         Assert.Equal(1, PlayerPrefs.GetInt("DOUBLECOINS"));
         Assert.Equal(1000, D.Currency);
     }
+
+    [Fact]
+    public void DestroyPowerup_EnemyDiesForKillScore_RespawnsAfter5sHarmlessAtFirst_ElseEnemyKillsPlayer()
+    {
+        PlayStory(0); // Story-0: one wanderer
+        var lc = Scene.Levels;
+        var enemies = (List<Enemy>)SceneBuilder.Get(lc, "enemies");
+        var stats = Scene.Game.sessionStats;
+        lc.Player.GetComponent<Collider>().enabled = false; // only the test's touches count
+        Run("swipe north"); // the round has begun, so the killed enemy comes back
+        Enemy enemy = enemies[0];
+        var powerup = UnityEngine.Object.FindObjectOfType<Powerup>();
+        powerup.PowerupType = Powerup.ePowerupType.Destroy;
+        Touch(powerup);
+        Assert.True(lc.Player.IsCrazy && enemy.IsVulnerable);
+        int score = stats.score;
+        Touch(enemy);
+        Assert.Equal(score + GameManager.scorePerEnemy, stats.score);
+        Run("wait 0.35");
+        Assert.True(((tk2dSprite)SceneBuilder.Get(enemy, "sprite")).transform.localScale.x > 1.1f); // grows
+        Run("wait 0.4");
+        Assert.True(enemy == null); // shrank and despawned
+        Assert.Equal(0, enemies.Count(e => e != null));
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<Enemy>());
+
+        Run("wait 4");
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<Enemy>());
+        Run("wait 0.5");
+        Enemy next = Assert.Single(UnityEngine.Object.FindObjectsOfType<Enemy>());
+        Assert.True(next.IsRespawn && !next.IsVulnerable);
+        Touch(next); // respawn window: neither dies
+        Assert.Equal(MenuManager.MenuStateEnum.InGame_Active, Scene.Menu.MenuState);
+        Assert.True(next != null && lc.Player != null);
+        Run("wait 3.1");
+        Touch(next); // no power-up: the enemy kills the player
+        Assert.True(next != null);
+        Assert.Equal(MenuManager.MenuStateEnum.InGame_Continue, Scene.Menu.MenuState);
+        Assert.Equal(score + GameManager.scorePerEnemy, stats.score);
+    }
+
+    [Fact]
+    public void RoundStart_FirstSwipeStartsTimerAndEnemies_PlayerStopsAtGridEdge()
+    {
+        PlayStory(0);
+        var lc = Scene.Levels;
+        var player = lc.Player;
+        var timer = Scene.Game.levelTimer;
+        Enemy enemy = ((List<Enemy>)SceneBuilder.Get(lc, "enemies"))[0];
+        player.GetComponent<Collider>().enabled = false; // the wandering enemy cannot end the round
+        float time = timer.GameTimer;
+        Vector3 enemyAt = enemy.transform.localPosition;
+        Run("wait 2");
+        Assert.False(UserDetails.PlayerMoved);
+        Assert.Equal(time, timer.GameTimer);
+        Assert.Equal(enemyAt, enemy.transform.localPosition);
+        Assert.Equal((17, false), (player.LevelPosition, player.IsMoving));
+
+        Run("swipe north");
+        Assert.True(UserDetails.PlayerMoved);
+        Assert.True(player.IsMoving);
+        Run("wait 2");
+        Assert.InRange(timer.GameTimer, time - 2.3f, time - 1.8f);
+        Assert.NotEqual(enemyAt, enemy.transform.localPosition);
+        Assert.False(player.IsMoving); // 17 -> 12 -> 7 -> 2, then the top edge
+        Assert.Equal(2, player.LevelPosition);
+        Assert.Equal(lc.GetLevelPosition(2), player.transform.localPosition);
+    }
+
+    [Fact]
+    public void Music_MuteButtonsPauseMusicAndMuteSfx_HighscoreJingleOncePerArcadeRun()
+    {
+        StartWith(("ArcadeHighscore", 100));
+        var music = GameObject.Find("MusicManager").GetComponent<AudioSource>();
+        var sfx = (List<AudioSource>)SceneBuilder.Get(Scene.Music, "sfxSources");
+        Assert.True(music.isPlaying);
+        Run("tap SettingsCogButton", "wait 1.5", "tap MusicMuteButton", "wait 0.1");
+        Assert.False(music.isPlaying);
+        Run("tap MusicMuteButton", "wait 0.1");
+        Assert.True(music.isPlaying);
+        Run("tap SoundMuteButton");
+        Assert.NotEmpty(sfx);
+        Assert.DoesNotContain(music, sfx);
+        Assert.True(sfx.All(s => s.mute) && !music.mute && music.isPlaying);
+        Run("tap SoundMuteButton");
+        Assert.True(sfx.All(s => !s.mute));
+
+        var jingle = (AudioSource)SceneBuilder.Get(Scene.Music, "sfxSource");
+        Run("tap SettingsCogButton", "wait 1", "tap PlayButton", "wait 6", "tap LevelPlay"); // PLAY runs PlayArcade
+        for (int round = 0; round < 2; round++)
+        {
+            var bits = (List<Bit>)SceneBuilder.Get(Scene.Levels, "bits");
+            int highscore = D.ArcadeHighscore; // 100, then 300 from the first run
+            jingle.lastOneShot = null;
+            while (UserDetails.ArcadeScore <= highscore) { Assert.Null(jingle.lastOneShot); Touch(bits[0]); Engine.Frame(); }
+            Assert.Equal("highscoreJingle", jingle.lastOneShot?.name);
+            jingle.lastOneShot = null;
+            Touch(bits[0]); // passes the high score again: no second jingle
+            Assert.Null(jingle.lastOneShot);
+            Assert.True(Scene.Music.AlreadyReachedHighScore);
+            if (round == 0) Run("tap PauseButton", "tap PauseQuitButton", "tap QuitYesButton", "wait 5", "tap ArcadeHomeButton", "wait 2", "tap PlayButton", "wait 6", "tap LevelPlay"); // PLAY runs PlayArcade
+        }
+        Assert.Equal(300, D.ArcadeHighscore);
+    }
 }
