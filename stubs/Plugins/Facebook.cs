@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace Facebook.Unity
 {
     public delegate void InitDelegate();
-    public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result);
 
     public interface ILoginResult
@@ -15,7 +14,7 @@ namespace Facebook.Unity
     {
         readonly string permissions;
 
-        internal LoginResult(IEnumerable<string> permissions) => this.permissions = string.Join(", ", permissions ?? new string[0]);
+        internal LoginResult(IEnumerable<string> permissions) => this.permissions = string.Join(", ", permissions);
 
         public override string ToString() => $"LoginResult(accepted: {permissions})";
     }
@@ -37,21 +36,21 @@ namespace Facebook.Unity
             get { ServiceRunner.Touch(); return loggedIn; }
         }
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        public static void Init(InitDelegate onInitComplete)
         {
             ServiceRunner.Touch();
             initialized = true;
             ServiceRunner.Log("Facebook: initialized");
-            onInitComplete?.Invoke();
+            onInitComplete();
         }
 
-        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             ServiceRunner.Touch();
             loggedIn = true;
             var result = new LoginResult(permissions);
             ServiceRunner.Log("Facebook: logged in, " + result);
-            callback?.Invoke(result);
+            callback(result);
         }
 
         public static void LogOut()

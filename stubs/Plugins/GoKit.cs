@@ -6,12 +6,11 @@ using UnityEngine;
 
 public enum GoEaseType
 {
-    Linear, SineIn, SineOut, SineInOut, QuadIn, QuadOut, QuadInOut, CubicIn, CubicOut, CubicInOut,
-    ExpoIn, ExpoOut, ExpoInOut, CircIn, CircOut, CircInOut, BackIn, BackOut, BackInOut,
-    BounceIn, BounceOut, BounceInOut, ElasticIn, ElasticOut, ElasticInOut
+    Linear, SineIn, SineOut, SineInOut, QuadIn, QuadOut, QuadInOut, ExpoIn, ExpoOut, ExpoInOut,
+    CircIn, CircOut, CircInOut, BackIn, BackOut, BackInOut, BounceIn, BounceOut, BounceInOut
 }
 
-public enum GoLoopType { RestartFromBeginning, PingPong }
+public enum GoLoopType { PingPong }
 
 public enum GoTweenState { Paused, Running, Complete, Destroyed }
 
@@ -30,7 +29,6 @@ public class Go : MonoBehaviour
     public static void killAllTweensWithTarget(object target)
     {
         foreach (var t in tweens) if (t.HasTarget(target)) t.destroy();
-        tweens.RemoveAll(t => t.state == GoTweenState.Destroyed);
     }
 
     internal static void Add(AbstractGoTween t)
@@ -42,7 +40,7 @@ public class Go : MonoBehaviour
             DontDestroyOnLoad(go);
             runner = go.AddComponent<Go>();
         }
-        if (!tweens.Contains(t)) tweens.Add(t);
+        tweens.Add(t);
     }
 
     void Update()
@@ -68,12 +66,10 @@ public class Go : MonoBehaviour
         {
             case 0: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
             case 1: return t * t;
-            case 2: return t * t * t;
-            case 3: return t <= 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f));
-            case 4: return 1f - Mathf.Sqrt(Mathf.Max(0f, 1f - t * t));
-            case 5: return t * t * (2.70158f * t - 1.70158f);
-            case 6: return 1f - BounceOut(1f - t);
-            default: return t <= 0f || t >= 1f ? t : -Mathf.Pow(2f, 10f * (t - 1f)) * Mathf.Sin((t - 1.075f) * 2f * Mathf.PI / 0.3f);
+            case 2: return t <= 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f));
+            case 3: return 1f - Mathf.Sqrt(Mathf.Max(0f, 1f - t * t));
+            case 4: return t * t * (2.70158f * t - 1.70158f);
+            default: return 1f - BounceOut(1f - t);
         }
     }
 
@@ -89,7 +85,7 @@ public class Go : MonoBehaviour
 public abstract class AbstractGoTween
 {
     public GoTweenState state = GoTweenState.Paused;
-    protected float elapsed;
+    float elapsed;
     protected Action<AbstractGoTween> onCompleteHandler;
 
     internal abstract float TotalDuration { get; }
@@ -97,33 +93,25 @@ public abstract class AbstractGoTween
     internal abstract bool Advance(float time);
     internal abstract bool HasTarget(object target);
 
-    internal void Tick(float dt)
+    internal void Tick(float dt) => Step(elapsed += dt);
+
+    /// <summary>Advance, then mark complete and call onComplete once finished.</summary>
+    internal void Step(float time)
     {
-        elapsed += dt;
-        if (Advance(elapsed) && state == GoTweenState.Running) complete();
+        if (!Advance(time) || state != GoTweenState.Running) return;
+        state = GoTweenState.Complete;
+        onCompleteHandler?.Invoke(this);
     }
 
     public void setOnCompleteHandler(Action<AbstractGoTween> onComplete) => onCompleteHandler = onComplete;
 
-    public virtual void play()
+    public void play()
     {
-        if (state == GoTweenState.Complete || state == GoTweenState.Destroyed) return;
         state = GoTweenState.Running;
         Go.Add(this);
     }
 
     public void destroy() => state = GoTweenState.Destroyed;
-
-    public void complete()
-    {
-        if (state == GoTweenState.Complete || state == GoTweenState.Destroyed) return;
-        Advance(float.MaxValue);
-        if (state == GoTweenState.Destroyed) return;
-        state = GoTweenState.Complete;
-        onCompleteHandler?.Invoke(this);
-    }
-
-    protected static bool Dead(object target) => target is UnityEngine.Object o && o == null;
 }
 
 public sealed class GoTween : AbstractGoTween
@@ -133,12 +121,12 @@ public sealed class GoTween : AbstractGoTween
     readonly GoTweenConfig config;
     bool started;
 
-    public GoTween(object target, float duration, GoTweenConfig config, Action<AbstractGoTween> onComplete = null)
+    public GoTween(object target, float duration, GoTweenConfig config)
     {
         this.target = target;
         this.duration = duration;
         this.config = config;
-        onCompleteHandler = onComplete ?? config.onCompleteHandler;
+        onCompleteHandler = config.onCompleteHandler;
     }
 
     internal override float TotalDuration => config.delay + duration * Math.Max(1, config.iterations);
@@ -146,7 +134,7 @@ public sealed class GoTween : AbstractGoTween
 
     internal override bool Advance(float time)
     {
-        if (Dead(target)) { destroy(); return true; }
+        if (target is UnityEngine.Object o && o == null) { destroy(); return true; }
         time -= config.delay;
         if (time < 0f) return false;
         if (!started) { started = true; foreach (var p in config.props) p.Prepare(target); }
@@ -154,17 +142,17 @@ public sealed class GoTween : AbstractGoTween
         bool done = iterations >= 0 && time >= duration * iterations;
         int iter = duration <= 0f ? 0 : done ? Math.Max(iterations - 1, 0) : (int)(time / duration);
         float local = done || duration <= 0f ? 1f : (time - iter * duration) / duration;
-        if (config.loopType == GoLoopType.PingPong && iter % 2 == 1) local = 1f - local;
+        if (iter % 2 == 1) local = 1f - local; // every loop is ping-pong
         float eased = Go.Ease(config.easeType, local);
         foreach (var p in config.props) p.Apply(target, eased);
         return done;
     }
 }
 
-public class AbstractGoTweenCollection : AbstractGoTween
+public sealed class GoTweenChain : AbstractGoTween
 {
-    protected readonly List<(AbstractGoTween tween, float start)> items = new List<(AbstractGoTween, float)>();
-    protected float total;
+    readonly List<(AbstractGoTween tween, float start)> items = new List<(AbstractGoTween, float)>();
+    float total;
 
     internal override float TotalDuration => total;
     internal override bool HasTarget(object target) => items.Exists(i => i.tween.HasTarget(target));
@@ -175,14 +163,11 @@ public class AbstractGoTweenCollection : AbstractGoTween
         {
             if (time < start || tween.state == GoTweenState.Complete || tween.state == GoTweenState.Destroyed) continue;
             tween.state = GoTweenState.Running;
-            if (tween.Advance(time - start)) tween.complete();
+            tween.Step(time - start);
         }
         return time >= total;
     }
-}
 
-public sealed class GoTweenChain : AbstractGoTweenCollection
-{
     public GoTweenChain append(AbstractGoTween tween)
     {
         items.Add((tween, total));
@@ -203,62 +188,55 @@ public class GoTweenConfig
     internal float delay;
     internal GoEaseType easeType = GoEaseType.Linear;
     internal int iterations = 1;
-    internal GoLoopType loopType;
     internal Action<AbstractGoTween> onCompleteHandler;
 
-    GoTweenConfig Prop(string name, object endValue, bool isRelative)
+    GoTweenConfig Prop(string name, object endValue)
     {
-        props.Add(new GoTweenProperty(name, endValue, isRelative));
+        props.Add(new GoTweenProperty(name, endValue));
         return this;
     }
 
-    public GoTweenConfig position(Vector3 endValue, bool useLocalSpace = false) => Prop(useLocalSpace ? "localPosition" : "position", endValue, false);
-    public GoTweenConfig localPosition(Vector3 endValue, bool useLocalSpace = false) => Prop("localPosition", endValue, false);
-    public GoTweenConfig scale(float endValue, bool isRelative = false) => Prop("localScale", new Vector3(endValue, endValue, endValue), isRelative);
-    public GoTweenConfig scale(Vector3 endValue, bool isRelative = false) => Prop("localScale", endValue, isRelative);
-    public GoTweenConfig eulerAngles(Vector3 endValue, bool isRelative = false) => Prop("eulerAngles", endValue, isRelative);
-    public GoTweenConfig colorProp(string propertyName, Color endValue, bool isRelative = false) => Prop(propertyName, endValue, isRelative);
+    // Every caller tweens to absolute values (isRelative false).
+    public GoTweenConfig position(Vector3 endValue, bool useLocalSpace = false) => Prop(useLocalSpace ? "localPosition" : "position", endValue);
+    public GoTweenConfig localPosition(Vector3 endValue, bool useLocalSpace = false) => Prop("localPosition", endValue);
+    public GoTweenConfig scale(float endValue, bool isRelative = false) => Prop("localScale", new Vector3(endValue, endValue, endValue));
+    public GoTweenConfig scale(Vector3 endValue, bool isRelative = false) => Prop("localScale", endValue);
+    public GoTweenConfig eulerAngles(Vector3 endValue, bool isRelative = false) => Prop("eulerAngles", endValue);
+    public GoTweenConfig colorProp(string propertyName, Color endValue, bool isRelative = false) => Prop(propertyName, endValue);
     public GoTweenConfig setDelay(float seconds) { delay = seconds; return this; }
     public GoTweenConfig setEaseType(GoEaseType easeType) { this.easeType = easeType; return this; }
-    public GoTweenConfig setIterations(int iterations, GoLoopType loopType) { this.iterations = iterations; this.loopType = loopType; return this; }
+    public GoTweenConfig setIterations(int iterations, GoLoopType loopType) { this.iterations = iterations; return this; }
     public GoTweenConfig onComplete(Action<AbstractGoTween> onComplete) { onCompleteHandler = onComplete; return this; }
 }
 
-/// <summary>One tweened property of the target, found by name; values handled as four floats.</summary>
+/// <summary>One tweened Vector3 or Color property of the target, found by name; values handled as four floats.</summary>
 internal class GoTweenProperty
 {
     readonly string name;
     readonly object endValue;
-    readonly bool relative;
     PropertyInfo info;
     float[] from, to;
 
-    public GoTweenProperty(string name, object endValue, bool relative) { this.name = name; this.endValue = endValue; this.relative = relative; }
+    public GoTweenProperty(string name, object endValue) { this.name = name; this.endValue = endValue; }
 
     internal void Prepare(object target)
     {
-        info = target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+        info = target.GetType().GetProperty(name);
         from = Floats(info.GetValue(target));
         to = Floats(endValue);
-        if (relative) for (int i = 0; i < 4; i++) to[i] += from[i];
     }
 
     internal void Apply(object target, float t)
     {
         var v = new float[4];
         for (int i = 0; i < 4; i++) v[i] = from[i] + (to[i] - from[i]) * t;
-        var type = info.PropertyType;
-        info.SetValue(target, type == typeof(Vector3) ? new Vector3(v[0], v[1], v[2])
-            : type == typeof(Color) ? new Color(v[0], v[1], v[2], v[3])
-            : type == typeof(Vector2) ? new Vector2(v[0], v[1])
-            : type == typeof(int) ? (int)Math.Round(v[0]) : (object)v[0]);
+        info.SetValue(target, info.PropertyType == typeof(Color) ? new Color(v[0], v[1], v[2], v[3]) : (object)new Vector3(v[0], v[1], v[2]));
     }
 
-    static float[] Floats(object o) => o switch
+    static float[] Floats(object o)
     {
-        Vector3 v => new[] { v.x, v.y, v.z, 0f },
-        Color c => new[] { c.r, c.g, c.b, c.a },
-        Vector2 v => new[] { v.x, v.y, 0f, 0f },
-        _ => new[] { Convert.ToSingle(o), 0f, 0f, 0f },
-    };
+        if (o is Color c) return new[] { c.r, c.g, c.b, c.a };
+        var v = (Vector3)o;
+        return new[] { v.x, v.y, v.z, 0f };
+    }
 }

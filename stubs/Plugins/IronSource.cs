@@ -8,39 +8,26 @@ public static class IronSourceAdUnits
     public static string OFFERWALL => "offerwall";
 }
 
+/// <summary>Rewards are always reported on the client here, so the setting changes nothing.</summary>
 public class IronSourceConfig
 {
     public static IronSourceConfig Instance { get; } = new IronSourceConfig();
 
-    public bool ClientSideCallbacks { get; private set; }
-
-    public void setClientSideCallbacks(bool status) => ClientSideCallbacks = status;
+    public void setClientSideCallbacks(bool status) { }
 }
 
 public class IronSourceError
 {
-    public int Code { get; }
     public string Description { get; }
 
-    public IronSourceError(int code, string description)
-    {
-        Code = code;
-        Description = description;
-    }
+    public IronSourceError(string description) => Description = description;
 }
 
 public class IronSourcePlacement
 {
     public string PlacementName { get; }
-    public string RewardName { get; }
-    public int RewardAmount { get; }
 
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
-    {
-        PlacementName = placementName;
-        RewardName = rewardName;
-        RewardAmount = rewardAmount;
-    }
+    public IronSourcePlacement(string placementName) => PlacementName = placementName;
 }
 
 public static class IronSourceEvents
@@ -64,7 +51,7 @@ public static class IronSourceEvents
             () => ServiceRunner.Live(ref onRewardedVideoAdOpenedEvent)?.Invoke(),
             () => ServiceRunner.Live(ref onRewardedVideoAdStartedEvent)?.Invoke(),
             () => ServiceRunner.Live(ref onRewardedVideoAdEndedEvent)?.Invoke(),
-            () => ServiceRunner.Live(ref onRewardedVideoAdRewardedEvent)?.Invoke(new IronSourcePlacement(placementName, "Reward", 1)),
+            () => ServiceRunner.Live(ref onRewardedVideoAdRewardedEvent)?.Invoke(new IronSourcePlacement(placementName)),
             () => { done(); ServiceRunner.Live(ref onRewardedVideoAdClosedEvent)?.Invoke(); });
     }
 
@@ -95,7 +82,7 @@ public class IronSource
         ServiceRunner.Touch();
         if (playing)
         {
-            IronSourceEvents.RewardedVideoShowFailed(new IronSourceError(1, "a video is already showing"));
+            IronSourceEvents.RewardedVideoShowFailed(new IronSourceError("a video is already showing"));
             return;
         }
         playing = true;

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 
 namespace RentaLia.BI
 {
-    public enum MetricsPriority { Low, Normal, High }
+    public enum MetricsPriority { Normal }
 
     public static class Metrics
     {

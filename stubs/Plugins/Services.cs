@@ -11,20 +11,19 @@ public static class AdNetwork
 
 /// <summary>
 /// Hidden DontDestroyOnLoad runner. Engine.Reset destroys it; the next Touch then raises SessionReset so
-/// every service forgets its state (connections, paid marks, balance, login) like a fresh device.
+/// every service forgets its state (connections, paid marks, balance, login) like a fresh device
+/// (on the first Touch that state is still the initial one).
 /// </summary>
 internal sealed class ServiceRunner : MonoBehaviour
 {
     static ServiceRunner runner;
-    static bool started;
     internal static event Action SessionReset;
 
     internal static ServiceRunner Touch()
     {
         if (runner == null)
         {
-            if (started) SessionReset?.Invoke();
-            started = true;
+            SessionReset?.Invoke();
             var go = new GameObject("[Services]");
             DontDestroyOnLoad(go);
             runner = go.AddComponent<ServiceRunner>();

@@ -273,8 +273,6 @@ public class PermissionsManager : Singleton<PermissionsManager>
 
     public static event Action<AN_GrantPermissionsResult> ActionPermissionsRequestCompleted;
 
-    public readonly List<AN_Permission> Requests = new List<AN_Permission>();
-
     public static bool IsPermissionGranted(AN_Permission permission)
     {
         ServiceRunner.Touch();
@@ -287,7 +285,6 @@ public class PermissionsManager : Singleton<PermissionsManager>
         var result = new AN_GrantPermissionsResult();
         foreach (var p in permissions)
         {
-            Requests.Add(p);
             granted.Add(p);
             result.RequestedPermissionsState[p] = AN_PermissionState.GRANTED;
             ServiceRunner.Log("Permissions: granted " + p);

@@ -1,11 +1,9 @@
 // Stand-in for the Tapjoy SDK (TapjoyUnity): connects locally, the offerwall shows and closes, the balance grows only by AdNetwork.Credit.
+using System;
 using UnityEngine;
 
 namespace TapjoyUnity
 {
-    public delegate TResult TapjoyFunc<TResult>();
-    public delegate TResult TapjoyFunc<T1, TResult>(T1 arg1);
-
     public abstract class TapjoyRuntimeCallbacks : MonoBehaviour
     {
         public abstract string GetFyberUserId();
@@ -14,13 +12,9 @@ namespace TapjoyUnity
     /// <summary>Connection and the currency balance kept by the network; cleared by Engine.Reset.</summary>
     public class Tapjoy
     {
-        public delegate void OnConnectSuccessHandler();
-        public delegate void OnEarnedCurrencyHandler(string currencyName, int amount);
-        public delegate void OnGetCurrencyBalanceResponseHandler(string currencyName, int balance);
-
-        public static event OnConnectSuccessHandler OnConnectSuccess;
-        public static event OnEarnedCurrencyHandler OnEarnedCurrency;
-        public static event OnGetCurrencyBalanceResponseHandler OnGetCurrencyBalanceResponse;
+        public static event Action OnConnectSuccess;
+        public static event Action<string, int> OnEarnedCurrency;
+        public static event Action<string, int> OnGetCurrencyBalanceResponse;
 
         const string currency = "Coins";
         static bool connected, connecting;
@@ -65,16 +59,13 @@ namespace TapjoyUnity
     /// <summary>Content is ready once requested while connected; showing raises show, then dismiss, on the next frames.</summary>
     public class TJPlacement
     {
-        public delegate void OnContentShowHandler(TJPlacement placement);
-        public delegate void OnContentDismissHandler(TJPlacement placement);
+        public static event Action<TJPlacement> OnContentShow;
+        public static event Action<TJPlacement> OnContentDismiss;
 
-        public static event OnContentShowHandler OnContentShow;
-        public static event OnContentDismissHandler OnContentDismiss;
-
-        public string Name { get; }
+        readonly string name;
         bool ready;
 
-        TJPlacement(string name) => Name = name;
+        TJPlacement(string name) => this.name = name;
 
         public static TJPlacement CreatePlacement(string placementName) => new TJPlacement(placementName);
 
@@ -86,7 +77,7 @@ namespace TapjoyUnity
         {
             if (!ready) return;
             ready = false;
-            ServiceRunner.Log("Tapjoy: shows " + Name);
+            ServiceRunner.Log("Tapjoy: shows " + name);
             ServiceRunner.Steps(
                 () => ServiceRunner.Live(ref OnContentShow)?.Invoke(this),
                 () => ServiceRunner.Live(ref OnContentDismiss)?.Invoke(this));
@@ -104,10 +95,10 @@ namespace TapjoyUnity.Internal
     /// <summary>Scene hooks the SDK's initializer fills in; the stand-in has no native side to tell.</summary>
     public static class UnityDependency
     {
-        public static TapjoyFunc<int> sceneCount;
-        public static TapjoyFunc<UnityCompat.SceneCompat> GetActiveScene;
-        public static TapjoyFunc<int, UnityCompat.SceneCompat> GetSceneAt;
-        public static TapjoyFunc<object, string> ToJson;
+        public static Func<int> sceneCount;
+        public static Func<UnityCompat.SceneCompat> GetActiveScene;
+        public static Func<int, UnityCompat.SceneCompat> GetSceneAt;
+        public static Func<object, string> ToJson;
 
         public static void OnActiveSceneChanged(UnityCompat.SceneCompat oldScene, UnityCompat.SceneCompat newScene) { }
 
@@ -119,20 +110,9 @@ namespace TapjoyUnity.Internal
 
 namespace TapjoyUnity.Internal.UnityCompat
 {
+    /// <summary>The SDK's copy of a scene; the stand-in has no native side that reads it.</summary>
     public struct SceneCompat
     {
-        public readonly object Scene;
-        public readonly bool Valid;
-        public readonly int BuildIndex;
-        public readonly string Name, Path;
-
-        public SceneCompat(object scene, bool valid, int buildIndex, string name, string path)
-        {
-            Scene = scene;
-            Valid = valid;
-            BuildIndex = buildIndex;
-            Name = name;
-            Path = path;
-        }
+        public SceneCompat(object scene, bool valid, int buildIndex, string name, string path) { }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for 2D Toolkit (tk2d): sprites, text meshes, animators and UI buttons that keep plain state, no rendering.
-using System;
 using UnityEngine;
 
 namespace tk2dRuntime { public interface ISpriteCollectionForceBuild { } }
@@ -10,7 +9,7 @@ public class tk2dSpriteCollection : MonoBehaviour { public tk2dSpriteCollectionD
 
 public class tk2dSpriteDefinition { public string name; }
 
-public abstract class tk2dBaseSprite : MonoBehaviour, tk2dRuntime.ISpriteCollectionForceBuild
+public abstract class tk2dBaseSprite : MonoBehaviour
 {
     [SerializeField] Color _color = Color.white;
     [SerializeField] Vector3 _scale = Vector3.one;
@@ -36,7 +35,7 @@ public class tk2dSlicedSprite : tk2dBaseSprite
     public Vector2 dimensions { get => _dimensions; set => _dimensions = value; }
 }
 
-public class tk2dTextMesh : MonoBehaviour, tk2dRuntime.ISpriteCollectionForceBuild
+public class tk2dTextMesh : MonoBehaviour
 {
     [SerializeField] string _text = "";
     [SerializeField] Color _color = Color.white;
@@ -54,10 +53,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public bool Playing { get; private set; }
 
     public tk2dSpriteAnimation Library { get => library; set => library = value; }
-    public tk2dBaseSprite Sprite
-    {
-        get { var s = GetComponent<tk2dBaseSprite>(); return s != null ? s : gameObject.AddComponent<tk2dSprite>(); }
-    }
+    public tk2dBaseSprite Sprite => GetComponent<tk2dBaseSprite>();
     public void Play() => Playing = true;
     public void Play(string name) { CurrentClipName = name; Playing = true; }
     public void Stop() => Playing = false;
@@ -81,13 +77,9 @@ public class tk2dUIItem : MonoBehaviour
     /// <summary>Stand-in wiring of the scene's button: object and method name that a click sends.</summary>
     public GameObject sendMessageTarget;
     public string clickMethodName;
-    public event Action OnClick;
-    public event Action<tk2dUIItem> OnClickUIItem;
 
     public void SimulateClick()
     {
-        OnClick?.Invoke();
-        OnClickUIItem?.Invoke(this);
         if (sendMessageTarget != null && !string.IsNullOrEmpty(clickMethodName)) sendMessageTarget.SendMessage(clickMethodName, SendMessageOptions.DontRequireReceiver);
     }
 }

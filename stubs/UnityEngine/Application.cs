@@ -5,24 +5,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { Android, IPhonePlayer }
-
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-    }
+    public class AsyncOperation { }
 
     public static class Application
     {
         public static string identifier => "com.example.arcade";
         public static string version => "1.0";
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static int targetFrameRate { get; set; } = -1;
 
         public static void Quit() => Engine.Quit();
@@ -32,11 +25,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.Log.WriteLine(message ?? "Null");
-        public static void LogWarning(object message) => Engine.Log.WriteLine("Warning: " + (message ?? "Null"));
         public static void LogError(object message) => Engine.Log.WriteLine("Error: " + (message ?? "Null"));
         public static void LogException(Exception exception) => Engine.Log.WriteLine("Exception: " + exception);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
     }
 
@@ -44,9 +35,6 @@ namespace UnityEngine
     public static class RemoteSettings
     {
         public static int GetInt(string key, int defaultValue = 0) => defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => defaultValue;
-        public static bool GetBool(string key, bool defaultValue = false) => defaultValue;
-        public static string GetString(string key, string defaultValue = "") => defaultValue;
     }
 }
 
@@ -81,32 +69,23 @@ namespace UnityEngine.Rendering
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+    /// <summary>Nothing in the game adds a listener, so an invoke has no one to call.</summary>
     public class UnityEvent
     {
-        readonly List<UnityAction> calls = new List<UnityAction>();
-        public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+        public void Invoke() { }
     }
 }
 
 namespace UnityEngine.UI
 {
-    public class Selectable : MonoBehaviour
+    public class Button : MonoBehaviour
     {
         public bool interactable = true;
         public bool IsInteractable() => interactable;
-    }
-
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : Events.UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public Events.UnityEvent onClick { get; } = new Events.UnityEvent();
     }
 }
 
@@ -114,7 +93,7 @@ namespace UnityEngine.SceneManagement
 {
     using UnityEngine.Events;
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {

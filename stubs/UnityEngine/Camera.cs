@@ -2,7 +2,7 @@
 // from the camera transform (position, rotation) and orthographicSize; nothing is drawn.
 namespace UnityEngine
 {
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+    public enum ScreenOrientation { Portrait }
 
     public static class Screen
     {
@@ -16,26 +16,9 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
         public bool orthographic = true;
-        public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public Color backgroundColor = Color.black;
         public RenderTexture targetTexture;
-
-        /// <summary>The enabled camera tagged MainCamera, else the first one that draws to the screen.</summary>
-        public static Camera main
-        {
-            get
-            {
-                Camera screen = null;
-                foreach (var c in FindObjectsOfType<Camera>())
-                {
-                    if (!c.enabled) continue;
-                    if (c.CompareTag("MainCamera")) return c;
-                    if (screen == null && c.targetTexture == null) screen = c;
-                }
-                return screen;
-            }
-        }
 
         float PixelsPerUnit => Screen.height / 2f / orthographicSize;
 
@@ -46,7 +29,7 @@ namespace UnityEngine
             return new Vector3(Screen.width / 2f + local.x * PixelsPerUnit, Screen.height / 2f + local.y * PixelsPerUnit, local.z);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
+        Vector3 ScreenToWorldPoint(Vector3 position)
         {
             var local = new Vector3((position.x - Screen.width / 2f) / PixelsPerUnit, (position.y - Screen.height / 2f) / PixelsPerUnit, position.z);
             return transform.position + transform.rotation * local;

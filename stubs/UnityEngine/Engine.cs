@@ -17,7 +17,7 @@ namespace UnityEngine
         static bool loading;
         static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(Object obj, double at)> doomed = new List<(Object, double)>();
+        static readonly List<Object> doomed = new List<Object>();
         static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
         internal static void Register(GameObject go) => objects.Add(go);
@@ -56,7 +56,9 @@ namespace UnityEngine
             coroutines.RemoveAll(co => co.done);
             foreach (var c in Live()) if (c.started && c.onEnabled) Send(c, "LateUpdate");
             // Destroyed objects are gone before the physics step, as in Unity (triggers run before the next Update).
-            foreach (var d in doomed.ToArray()) if (d.at <= Time.Scaled + 1e-6) { doomed.Remove(d); DestroyNow(d.obj); }
+            var dead = doomed.ToArray();
+            doomed.Clear();
+            foreach (var d in dead) DestroyNow(d);
             Physics.CheckTriggers();
             Input.EndFrame();
         }
@@ -87,13 +89,14 @@ namespace UnityEngine
         {
             foreach (var go in objects.ToArray())
             {
-                if (go.destroyed || go.IsAsset || !go.activeInHierarchy) continue;
+                if (!InScene(go)) continue;
                 if (t.IsInstanceOfType(go)) yield return go;
                 foreach (var c in go.components.ToArray()) if (!c.destroyed && t.IsInstanceOfType(c)) yield return c;
             }
         }
 
-        static bool IsLive(GameObject go) => !loading && !go.destroyed && !go.dying && go.activeInHierarchy && !go.IsAsset;
+        static bool InScene(GameObject go) => !go.destroyed && go.activeInHierarchy && !go.IsAsset;
+        static bool IsLive(GameObject go) => !loading && !go.dying && InScene(go);
 
         internal static void Refresh(GameObject go, bool deep)
         {
@@ -112,7 +115,7 @@ namespace UnityEngine
             if (!live && c is MonoBehaviour m) m.StopAllCoroutines();
         }
 
-        internal static void ScheduleDestroy(Object obj, float t) => doomed.Add((obj, Time.Scaled + t));
+        internal static void ScheduleDestroy(Object obj) => doomed.Add(obj);
 
         internal static void DestroyNow(Object obj)
         {

@@ -9,24 +9,19 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool activeSelfFlag = true, assetRoot, dontDestroy, dying;
+        internal bool activeSelfFlag = true, assetRoot, dying;
         readonly Transform tr;
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
-            tr = new Transform();
-            Attach(tr);
+            tr = (Transform)AddRaw(typeof(Transform));
             Engine.Register(this);
-            foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform => tr;
         public GameObject gameObject => this;
         public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) => tag == t;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => activeSelfFlag && (tr.parent is null || tr.parent.gameObject.activeInHierarchy);
         internal bool IsAsset => tr.root.gameObject.assetRoot;
@@ -38,28 +33,24 @@ namespace UnityEngine
             Engine.Refresh(this, true);
         }
 
-        internal void Attach(Component c) { c.go = this; components.Add(c); }
         internal Component AddRaw(Type t)
         {
             var c = (Component)Activator.CreateInstance(t, true);
-            Attach(c);
+            c.go = this;
+            components.Add(c);
             return c;
         }
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type componentType)
+        public T AddComponent<T>() where T : Component
         {
-            var c = AddRaw(componentType);
+            var c = AddRaw(typeof(T));
             Engine.Refresh(this, false);
-            return c;
+            return (T)c;
         }
 
         public T GetComponent<T>() { foreach (var c in components) if (c is T t && !c.destroyed) return t; return default; }
-        public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
         public T[] GetComponents<T>() { var l = new List<T>(); foreach (var c in components) if (c is T t && !c.destroyed) l.Add(t); return l.ToArray(); }
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         // The object itself is searched whatever its active state (MenuManager finds the carousel on its inactive screen root).
-        public T GetComponentInChildren<T>(bool includeInactive) { var own = GetComponent<T>(); if (own != null) return own; var l = GetComponentsInChildren<T>(includeInactive); return l.Length > 0 ? l[0] : default; }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T GetComponentInChildren<T>() { var own = GetComponent<T>(); if (own != null) return own; var l = GetComponentsInChildren<T>(false); return l.Length > 0 ? l[0] : default; }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<T>(); Collect(l, includeInactive); return l.ToArray(); }
         void Collect<T>(List<T> l, bool includeInactive)
         {
@@ -67,15 +58,7 @@ namespace UnityEngine
             l.AddRange(GetComponents<T>());
             foreach (var ch in tr.children) ch.gameObject.Collect(l, includeInactive);
         }
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            for (var t = tr; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default;
-        }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)

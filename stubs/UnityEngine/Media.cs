@@ -30,17 +30,14 @@ namespace UnityEngine
         public struct Particle
         {
             public Vector3 position { get; set; }
-            public Color startColor { get; set; }
             public float remainingLifetime { get; set; }
         }
 
         [Serializable]
         public struct MinMaxGradient
         {
-            public MinMaxGradient(Color color) { colorMin = colorMax = color; }
             public Color colorMin { get; set; }
             public Color colorMax { get; set; }
-            public Color color { get => colorMax; set => colorMin = colorMax = value; }
         }
 
         /// <summary>Writes through a copy reach the system, as with Unity's module structs.</summary>
@@ -49,14 +46,13 @@ namespace UnityEngine
             readonly ParticleSystem system;
             internal MainModule(ParticleSystem s) { system = s; }
             public int maxParticles { get => system.maxParticles; set => system.maxParticles = value; }
-            public float startLifetime { get => system.startLifetime; set => system.startLifetime = value; }
             public MinMaxGradient startColor { get => system.startColor; set => system.startColor = value; }
         }
 
         [SerializeField] bool playOnAwake = true;
         [SerializeField] int maxParticles = 30;
         [SerializeField] float startLifetime = 1f;
-        [SerializeField] MinMaxGradient startColor = new MinMaxGradient(Color.white);
+        [SerializeField] MinMaxGradient startColor;
         readonly List<Particle> live = new List<Particle>();
         float lastTime;
 
@@ -64,7 +60,6 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
         public bool isPlaying { get; private set; }
-        public int particleCount { get { Age(); return live.Count; } }
 
         // Particles age with scaled time and die when their lifetime runs out.
         void Age()
@@ -82,16 +77,13 @@ namespace UnityEngine
 
         /// <summary>Plays one burst that fills the system.</summary>
         public void Play() { Age(); isPlaying = true; Emit(maxParticles - live.Count); }
-        public void Stop() => isPlaying = false;
-        public void Clear() => live.Clear();
         public bool IsAlive(bool withChildren = true) { Age(); return isPlaying || live.Count > 0; }
 
         public void Emit(int count)
         {
             Age();
             for (int i = 0; i < count && live.Count < maxParticles; i++)
-                live.Add(new Particle { position = transform.position, remainingLifetime = startLifetime,
-                    startColor = Color.Lerp(startColor.colorMin, startColor.colorMax, Random.Range(0f, 1f)) });
+                live.Add(new Particle { position = transform.position, remainingLifetime = startLifetime });
         }
 
         public int GetParticles(Particle[] particles)
@@ -111,29 +103,18 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
-    {
-        public int width, height;
-    }
+    public class Texture : Object { }
 
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    }
+    public class Texture2D : Texture { }
 
-    public enum RenderTextureFormat { ARGB32, Depth, Default }
+    public enum RenderTextureFormat { ARGB32 }
 
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
+    public enum RenderTextureReadWrite { Default }
 
+    /// <summary>Nothing is drawn, so a render texture holds no pixels to size or free.</summary>
     public class RenderTexture : Texture
     {
-        public int depth;
-        public RenderTextureFormat format;
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
-        {
-            this.width = width; this.height = height; this.depth = depth; this.format = format;
-        }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) { }
 
         public void Release() { }
     }
@@ -145,34 +126,24 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             colors = new Dictionary<string, Color>(source.colors);
-            textures = new Dictionary<string, Texture>(source.textures);
         }
 
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
-        public void SetTexture(string name, Texture value) => textures[name] = value;
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
     }
 
     public sealed class MaterialPropertyBlock
     {
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         public void SetTexture(string name, Texture value) => textures[name] = value;
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
     }
 
     public class Renderer : Component
@@ -181,8 +152,6 @@ namespace UnityEngine
         [SerializeField] Material shared;
         [NonSerialized] bool ownsMaterial;
         MaterialPropertyBlock block;
-
-        public Material sharedMaterial { get => shared; set { shared = value; ownsMaterial = false; } }
 
         /// <summary>The renderer's own material: the first read copies the shared one, as in Unity.</summary>
         public Material material
@@ -211,6 +180,5 @@ namespace UnityEngine
         public void SetTrigger(string name) { triggers.Add(name); OnTrigger?.Invoke(name); }
         public void ResetTrigger(string name) => triggers.Remove(name);
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var b) && b;
     }
 }

@@ -4,21 +4,18 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { UseGlobal, Collide }
 
     public struct Ray
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Vector3 point { get; set; }
-        public float distance { get; set; }
     }
 
     public struct LayerMask
@@ -46,7 +43,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
         public Vector3 size = Vector3.one;
 
         public override Bounds bounds
@@ -54,7 +50,7 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.lossyScale;
-                return new Bounds(transform.TransformPoint(center),
+                return new Bounds(transform.position,
                     new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), Mathf.Abs(size.z * s.z)));
             }
         }
@@ -69,7 +65,7 @@ namespace UnityEngine
         {
             var list = new List<Collider>();
             foreach (var c in Object.FindObjectsOfType<Collider>())
-                if (c != null && c.enabled && c.gameObject.activeInHierarchy) list.Add(c);
+                if (c.enabled) list.Add(c);
             return list;
         }
 
@@ -82,19 +78,14 @@ namespace UnityEngine
             foreach (var c in Live())
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (c.isTrigger && queryTriggerInteraction == QueryTriggerInteraction.Ignore) continue;
                 if (Hit(ray, c.bounds, out float d) && d <= best)
                 {
                     best = d; found = true;
-                    hitInfo = new RaycastHit { collider = c, point = ray.GetPoint(d), distance = d };
+                    hitInfo = new RaycastHit { collider = c };
                 }
             }
             return found;
         }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(ray, out _, maxDistance, layerMask, queryTriggerInteraction);
 
         // Slab test; a ray starting inside a box does not hit it (as in Unity).
         static bool Hit(Ray r, Bounds b, out float dist)
@@ -137,7 +128,7 @@ namespace UnityEngine
                     var a = list[i]; var b = list[j];
                     if (a.gameObject == b.gameObject || !Overlap(bounds[i], bounds[j])) continue;
                     now.Add((a, b));
-                    if (!touching.Contains((a, b)) && !touching.Contains((b, a))) started.Add((a, b));
+                    if (!touching.Contains((a, b))) started.Add((a, b));
                 }
             touching = now;
             foreach (var (a, b) in started)

@@ -24,7 +24,7 @@ namespace UnityEngine
                 string[] p = line.Split('\t');
                 if (p.Length != 3) continue;
                 string key = Unescape(p[0]), v = Unescape(p[2]);
-                values[key] = p[1] == "int" ? int.Parse(v, inv) : p[1] == "float" ? float.Parse(v, inv) : v;
+                values[key] = p[1] == "int" ? int.Parse(v, inv) : v;
             }
         }
 
@@ -35,9 +35,8 @@ namespace UnityEngine
             var sb = new StringBuilder();
             foreach (var kv in values)
             {
-                string type = kv.Value is int ? "int" : kv.Value is float ? "float" : "string";
-                string v = kv.Value is float f ? f.ToString("R", inv) : System.Convert.ToString(kv.Value, inv);
-                sb.Append(Escape(kv.Key)).Append('\t').Append(type).Append('\t').Append(Escape(v)).Append('\n');
+                string type = kv.Value is int ? "int" : "string";
+                sb.Append(Escape(kv.Key)).Append('\t').Append(type).Append('\t').Append(Escape(System.Convert.ToString(kv.Value, inv))).Append('\n');
             }
             File.WriteAllText(Path.Combine(folder, "PlayerPrefs.txt"), sb.ToString());
         }
@@ -58,12 +57,9 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteKey(string key) => values.Remove(key);
-        public static void DeleteAll() => values.Clear();
         public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
         public static void SetString(string key, string value) => values[key] = value ?? "";
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
     }
 }

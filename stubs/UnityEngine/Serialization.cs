@@ -101,7 +101,7 @@ namespace UnityEngine
 
         static GameObject Tree(GameObject src, Dictionary<Object, Object> map)
         {
-            var g = new GameObject(src.name) { activeSelfFlag = src.activeSelfFlag, layer = src.layer, tag = src.tag };
+            var g = new GameObject(src.name) { activeSelfFlag = src.activeSelfFlag, layer = src.layer };
             map[src] = g;
             Transform t = g.transform, st = src.transform;
             map[st] = t;
@@ -120,20 +120,12 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             var ms = new MemoryStream();
-            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint })) WriteObject(w, obj, 0);
+            using (var w = new Utf8JsonWriter(ms)) WriteObject(w, obj, 0);
             return Encoding.UTF8.GetString(ms.ToArray());
-        }
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-        public static object FromJson(string json, Type type)
-        {
-            var o = Activator.CreateInstance(type, true);
-            FromJsonOverwrite(json, o);
-            return o;
         }
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {

@@ -8,13 +8,9 @@ namespace UnityEngine
         public static float timeScale { get => scale; set => scale = value < 0 ? 0 : value; }
         public static float deltaTime => dt;
         public static float unscaledDeltaTime => udt;
-        public static float smoothDeltaTime => dt;
         public static float time => (float)t;
-        public static float unscaledTime => (float)ut;
-        public static float timeSinceLevelLoad => (float)t;
         public static float realtimeSinceStartup => (float)ut;
         public static int frameCount => Engine.FrameCount;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         internal static double Scaled => t;
         internal static double Unscaled => ut;
         internal static void Advance(float step) { udt = step; dt = step * scale; ut += udt; t += dt; }
