@@ -35,10 +35,10 @@ public class Bit : Collectable {
     }
 
     /// <summary>
-    /// The object whose Renderer shows the bit's colour: the serialized icon, else this object.
+    /// The object whose Renderer shows the bit's colour.
     /// </summary>
     public GameObject GetIcon() {
-        return icon != null ? icon : gameObject;
+        return icon;
     }
 
     protected override void RaiseCollected() {

@@ -10,7 +10,6 @@ public abstract class Collectable : MonoBehaviour, ILevelPosition {
 
     public const float spawnDuration = 0.5f;
 
-    private bool collected;
     private bool despawned;
 
     public int LevelPosition {
@@ -27,29 +26,18 @@ public abstract class Collectable : MonoBehaviour, ILevelPosition {
         }
     }
 
-    Collider _collider;
-    Collider Collider {
-        get {
-            return _collider != null ? _collider : (_collider = GetComponent<Collider>());
-        }
-    }
-
     /// <summary>
     /// Pops in from zero scale; the collider stays off until the pop-in ends.
     /// </summary>
     public virtual void Spawn() {
-        if (Collider) {
-            Collider.enabled = false;
-        }
+        GetComponent<Collider>().enabled = false;
         Vector3 scale = transform.localScale;
         transform.localScale = Vector3.zero;
         Go.to(transform, spawnDuration, new GoTweenConfig().scale(scale).setEaseType(GoEaseType.BackOut).onComplete(OnSpawnComplete));
     }
 
     void OnSpawnComplete(AbstractGoTween tween) {
-        if (Collider) {
-            Collider.enabled = true;
-        }
+        GetComponent<Collider>().enabled = true;
     }
 
     /// <summary>
@@ -72,10 +60,9 @@ public abstract class Collectable : MonoBehaviour, ILevelPosition {
     protected abstract void RaiseCollected();
 
     void OnTriggerEnter(Collider other) {
-        if (collected || despawned || !CanCollect || other.GetComponent<Player>() == null) {
+        if (despawned || !CanCollect || other.GetComponent<Player>() == null) {
             return;
         }
-        collected = true;
         RaiseCollected();
         Despawn();
     }

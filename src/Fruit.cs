@@ -17,7 +17,7 @@ public class Fruit : Collectable {
     }
 
     void OnEnable() {
-        SetFruitSprite(sprite != null ? sprite : GetComponentInChildren<tk2dSprite>(), FruitType, false);
+        SetFruitSprite(sprite, FruitType, false);
     }
 
     protected override void RaiseCollected() {

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -21,14 +20,10 @@ public static class HyperExtensions
     }
 
     /// <summary>
-    /// A uniformly random element; throws on an empty list.
+    /// A uniformly random element.
     /// </summary>
     public static T Random<T>(this IList<T> list)
     {
-        if (list.Count == 0)
-        {
-            throw new InvalidOperationException("Random on an empty list");
-        }
         return list[UnityEngine.Random.Range(0, list.Count)];
     }
 }

@@ -18,10 +18,7 @@ public class Letter : Collectable {
     }
 
     void OnEnable() {
-        tk2dTextMesh mesh = text != null ? text : GetComponentInChildren<tk2dTextMesh>();
-        if (mesh) {
-            mesh.text = Character.ToString();
-        }
+        text.text = Character.ToString();
     }
 
     protected override void RaiseCollected() {

@@ -48,26 +48,15 @@ public class MusicManager : MonoBehaviour
     /// </summary>
     public bool AlreadyReachedHighScore { get; set; }
 
-    private AudioSource Music
-    {
-        get
-        {
-            if (music == null)
-            {
-                music = GetComponent<AudioSource>();
-            }
-            return music;
-        }
-    }
-
     private void Awake()
     {
         instance = this;
+        music = GetComponent<AudioSource>();
     }
 
     private void Start()
     {
-        Music.Play();
+        music.Play();
         GetSFXSources();
         UpdateAudioSettings();
     }
@@ -80,7 +69,7 @@ public class MusicManager : MonoBehaviour
         sfxSources.Clear();
         foreach (AudioSource source in FindObjectsOfType<AudioSource>())
         {
-            if (source != Music)
+            if (source != music)
             {
                 sfxSources.Add(source);
             }
@@ -101,11 +90,11 @@ public class MusicManager : MonoBehaviour
         }
         if (UserDetails.MusicOn)
         {
-            Music.UnPause();
+            music.UnPause();
         }
         else
         {
-            Music.Pause();
+            music.Pause();
         }
     }
 
@@ -144,7 +133,7 @@ public class MusicManager : MonoBehaviour
         }
         if (!powerUpPlaying)
         {
-            mainMusic = Music.clip;
+            mainMusic = music.clip;
             powerUpPlaying = true;
         }
         SwapMusic(clip);
@@ -193,11 +182,11 @@ public class MusicManager : MonoBehaviour
     /// </summary>
     private void SwapMusic(AudioClip clip)
     {
-        Music.clip = clip;
-        Music.Play();
+        music.clip = clip;
+        music.Play();
         if (!UserDetails.MusicOn)
         {
-            Music.Pause();
+            music.Pause();
         }
     }
 
@@ -206,12 +195,6 @@ public class MusicManager : MonoBehaviour
         if (!UserDetails.AudioOn || clip == null)
         {
             return;
-        }
-        if (sfxSource == null)
-        {
-            GameObject go = new GameObject("SFX");
-            go.transform.parent = transform;
-            sfxSource = go.AddComponent<AudioSource>();
         }
         sfxSource.PlayOneShot(clip);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -56,13 +57,6 @@ public class Player : MonoBehaviour, ILevelPosition {
 
     public bool IsShielded { get; private set; }
 
-    Collider _collider;
-    Collider Collider {
-        get {
-            return _collider != null ? _collider : (_collider = GetComponent<Collider>());
-        }
-    }
-
     /// <summary>
     /// Swipes count only during active play and while time runs.
     /// </summary>
@@ -117,9 +111,7 @@ public class Player : MonoBehaviour, ILevelPosition {
         IsMoving = false;
         WaitingForInput = false;
         UserDetails.PlayerMoved = false;
-        if (Collider) {
-            Collider.enabled = false;
-        }
+        GetComponent<Collider>().enabled = false;
         aliveScale = transform.localScale;
         deathTimer = deathDuration;
         Raise(OnPlayerKilled);
@@ -134,31 +126,29 @@ public class Player : MonoBehaviour, ILevelPosition {
     public void ApplyShieldPowerUp() {
         IsShielded = true;
         shieldTimer = Powerup.GetPowerupDuration(Powerup.ePowerupType.Shield);
-        if (OnShieldApplied != null) {
-            foreach (Action handler in OnShieldApplied.GetInvocationList()) {
-                if (IsAlive(handler)) {
-                    handler();
-                }
-            }
+        foreach (Action handler in Alive(OnShieldApplied)) {
+            handler();
         }
     }
 
     /// <summary>
     /// Some listeners never unsubscribe, so handlers of destroyed objects are skipped.
     /// </summary>
-    private static bool IsAlive(Delegate handler) {
-        UnityEngine.Object target = handler.Target as UnityEngine.Object;
-        return ReferenceEquals(target, null) || target != null;
+    private static IEnumerable<T> Alive<T>(T handlers) where T : Delegate {
+        if (handlers == null) {
+            yield break;
+        }
+        foreach (Delegate handler in handlers.GetInvocationList()) {
+            UnityEngine.Object target = handler.Target as UnityEngine.Object;
+            if (ReferenceEquals(target, null) || target != null) {
+                yield return (T)handler;
+            }
+        }
     }
 
     private void Raise(Action<Player> handlers) {
-        if (handlers == null) {
-            return;
-        }
-        foreach (Action<Player> handler in handlers.GetInvocationList()) {
-            if (IsAlive(handler)) {
-                handler(this);
-            }
+        foreach (Action<Player> handler in Alive(handlers)) {
+            handler(this);
         }
     }
 
@@ -252,9 +242,6 @@ public class Player : MonoBehaviour, ILevelPosition {
     /// At a tile centre: takes the queued direction when open, else keeps going straight, else stops.
     /// </summary>
     private void ChooseNextTile() {
-        if (currentTile < 0) {
-            currentTile = LevelPosition;
-        }
         if (queuedDirection != eDirection.None) {
             int next = Pathfinding.Instance.PositionInDirection(currentTile, queuedDirection);
             if (next >= 0) {

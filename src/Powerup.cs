@@ -26,7 +26,7 @@ public class Powerup : Collectable {
     }
 
     void OnEnable() {
-        SetPowerupSprite(sprite != null ? sprite : GetComponentInChildren<tk2dSprite>(), PowerupType);
+        SetPowerupSprite(sprite, PowerupType);
     }
 
     protected override void RaiseCollected() {

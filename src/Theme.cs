@@ -13,13 +13,13 @@ public class Theme : ScriptableObject
     private Material[] materials;
 
     /// <summary>
-    /// A random tile material; null when the theme has no colours.
+    /// A random tile material.
     /// </summary>
     public Material Random
     {
         get
         {
-            if (materials == null || materials.Length != tileColours.Length)
+            if (materials == null)
             {
                 materials = new Material[tileColours.Length];
                 for (int i = 0; i < materials.Length; i++)
@@ -29,7 +29,7 @@ public class Theme : ScriptableObject
                     materials[i].SetColor("_Color", tileColours[i]);
                 }
             }
-            return materials.Length == 0 ? null : materials[UnityEngine.Random.Range(0, materials.Length)];
+            return materials.Random();
         }
     }
 

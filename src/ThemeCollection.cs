@@ -8,11 +8,6 @@ public class ThemeCollection : ScriptableObject
     [SerializeField]
     private Theme[] themes = new Theme[0];
 
-    public int Count
-    {
-        get { return themes.Length; }
-    }
-
     public Theme this[int index]
     {
         get

@@ -10,31 +10,19 @@ public class WordCollection : ScriptableObject
     private string[] words = new string[0];
 
     /// <summary>
-    /// A random uppercase A-Z word of exactly the given length, or null when none fits.
+    /// A random word of exactly the given length, or null when none fits. The list holds uppercase
+    /// A-Z words only.
     /// </summary>
     public string GetWordWithLetters(int letters)
     {
         List<string> fits = new List<string>();
         foreach (string word in words)
         {
-            string upper = word.Trim().ToUpperInvariant();
-            if (upper.Length == letters && letters > 0 && IsAToZ(upper))
+            if (word.Length == letters)
             {
-                fits.Add(upper);
+                fits.Add(word);
             }
         }
         return fits.Count == 0 ? null : fits.Random();
-    }
-
-    private static bool IsAToZ(string word)
-    {
-        foreach (char c in word)
-        {
-            if (c < 'A' || c > 'Z')
-            {
-                return false;
-            }
-        }
-        return true;
     }
 }
