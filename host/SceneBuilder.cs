@@ -16,11 +16,9 @@ namespace Host
         public MenuManager Menu;
         public GameManager Game;
         public LevelController Levels;
-        public UserDetails User;
         public CharacterManager Characters;
         public MusicManager Music;
-        public Camera MainCamera, MapCamera;
-        public Overworld Map;
+        public Camera MainCamera;
 
         static readonly string DataDir = Path.Combine(AppContext.BaseDirectory, "Data");
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -36,6 +34,10 @@ namespace Host
         }
 
         public T Add<T>(GameObject go) where T : Component => go.AddComponent<T>();
+
+        T Comp<T>(string name, Transform parent, bool active = true) where T : Component => Add<T>(Obj(name, parent, active));
+
+        Transform Node(string name, Transform parent, bool active = true) => Obj(name, parent, active).transform;
 
         static FieldInfo Field(Type type, string field)
         {
@@ -55,13 +57,14 @@ namespace Host
             return target;
         }
 
+        /// <summary>A button sending method to target, or to itself when target is null.</summary>
         public tk2dUIItem Button(string name, Transform parent, GameObject target, string method)
         {
             var go = Obj(name, parent);
             go.layer = 5;
             Add<BoxCollider>(go);
             var item = Add<tk2dUIItem>(go);
-            item.sendMessageTarget = target;
+            item.sendMessageTarget = target ?? go;
             item.clickMethodName = method;
             return item;
         }
@@ -75,9 +78,22 @@ namespace Host
 
         public tk2dSprite Sprite(string name, Transform parent) => Add<tk2dSprite>(Obj(name, parent));
 
+        tk2dSpriteAnimator Animated(string name, Transform parent) => Add<tk2dSpriteAnimator>(Sprite(name, parent).gameObject);
+
+        /// <summary>A pop-up whose DisplayPanel is its inactive child named name + "Panel".</summary>
+        T PopUp<T>(string name, Transform parent, out Transform panel) where T : PopUpPanel
+        {
+            var popup = Comp<T>(name, parent);
+            panel = Node(name + "Panel", popup.transform, false);
+            Set(popup, "DisplayPanel", panel.gameObject);
+            return popup;
+        }
+
         public AudioClip Clip(string name) => new AudioClip { name = name };
 
         public GameObject Prefab(string name) => Engine.CreatePrefab(name);
+
+        ParticleSystem Fx(string name) => Add<ParticleSystem>(Prefab(name));
 
         T[] Many<T>(int n, Func<int, T> make) => Enumerable.Range(0, n).Select(make).ToArray();
 
@@ -97,18 +113,19 @@ namespace Host
                     else if (f.GetValue(c) == null && f.FieldType == typeof(AudioSource)) f.SetValue(c, Add<AudioSource>(c.gameObject));
         }
 
+        /// <summary>Fills target's serialized fields from a data file (a path relative to Data, or a full path).</summary>
+        static void FromJson(string file, object target) => JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(DataDir, file)), target);
+
         static T Load<T>(string file) where T : ScriptableObject
         {
             var asset = ScriptableObject.CreateInstance<T>();
             asset.name = Path.GetFileNameWithoutExtension(file);
-            JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset);
+            FromJson(file, asset);
             return asset;
         }
 
         static T[] LoadAll<T>(string folder, string pattern) where T : ScriptableObject =>
             Directory.GetFiles(Path.Combine(DataDir, folder), pattern).OrderBy(f => f, StringComparer.Ordinal).Select(Load<T>).ToArray();
-
-        static string Json(string file) => File.ReadAllText(Path.Combine(DataDir, file));
 
         /// <summary>Orthographic camera pitched down at 35 degrees and turned 45, looking at target from 50 units away.</summary>
         Camera LookAt(string name, Transform parent, Vector3 target, float size)
@@ -136,6 +153,12 @@ namespace Host
             Menu = Add<MenuManager>(Obj("MenuManager", null));
             FillAudio(Menu);
             SetAll(Menu, "GamePaused", false, "shieldCost", 100, "numberOfShieldsToBuy", 3);
+            // The main camera's setup: CameraView puts it back where LookAt did and CameraScaler keeps scale 1
+            // (min = max), so taps still project through it unchanged; the background eases to the theme's colour.
+            var cam = MainCamera.gameObject;
+            SetAll(Add<CameraView>(cam), "lookAt", Vector3.zero, "distance", 50f, "angle", new Vector3(35f, 45f, 0f));
+            SetAll(Add<CameraScaler>(cam), "min", 1f, "max", 1f, "distance", 0.25f);
+            Set(Add<BackgroundController>(cam), "menuManager", Menu);
 
             var musicGo = Obj("MusicManager", null);
             Add<AudioSource>(musicGo).clip = Clip("Music");
@@ -144,9 +167,9 @@ namespace Host
             FillAudio(Music);
 
             Characters = Add<CharacterManager>(Obj("CharacterManager", null));
-            JsonUtility.FromJsonOverwrite(Json("Characters.json"), Characters);
+            FromJson("Characters.json", Characters);
             Set(Characters, "_cloudSpriteController", clouds);
-            User = Add<UserDetails>(Obj("UserDetails", null));
+            Add<UserDetails>(Obj("UserDetails", null));
             Add<AchievementsManager>(Obj("AchievementsManager", null));
             Add<AdsHelper>(Obj("AdsHelper", null));
             Add<BackButtonController>(Obj("BackButtonController", null));
@@ -164,9 +187,8 @@ namespace Host
         {
             var themes = ScriptableObject.CreateInstance<ThemeCollection>();
             Set(themes, "themes", LoadAll<Theme>("Themes", "*.json"));
-            var grey = Load<Theme>(Path.Combine(DataDir, "Greyscale.json"));
-            var words = ScriptableObject.CreateInstance<WordCollection>();
-            JsonUtility.FromJsonOverwrite(Json("Words.json"), words);
+            var grey = Load<Theme>("Greyscale.json");
+            var words = Load<WordCollection>("Words.json");
 
             var particles = Prefab("Particles");
             Set(Add<ExplosionColours>(particles), "particles", Add<ParticleSystem>(particles));
@@ -191,6 +213,17 @@ namespace Host
                 "EnemyColours", Many(10, i => new Color(1f - i / 10f, i / 10f, 0.5f)));
         }
 
+        /// <summary>Greys button out (sprite and collider off) while the pause display is up; returns it.</summary>
+        GameObject Greyed(GameObject button)
+        {
+            var d = Add<DisableButton>(button);
+            d.ButtonSprite = button.GetComponent<tk2dSprite>() ?? Add<tk2dSprite>(button);
+            d.ButtonCollider = button.GetComponent<Collider>();
+            d.DisabledColour = new Color(0.5f, 0.5f, 0.5f);
+            d.EnabledColour = Color.white;
+            return button;
+        }
+
         PopUpText PopUpTextPrefab(string name)
         {
             var go = Prefab(name);
@@ -206,19 +239,18 @@ namespace Host
             return Add<LevelTile>(go);
         }
 
-        BoxCollider Trigger(GameObject go, float size)
+        void Trigger(GameObject go)
         {
             var box = Add<BoxCollider>(go);
             box.isTrigger = true;
-            box.size = new Vector3(size, 1f, size);
-            return box;
+            box.size = new Vector3(0.5f, 1f, 0.5f);
         }
 
         Player PlayerPrefab()
         {
             var go = Prefab("Player");
-            Trigger(go, 0.5f);
-            Add<tk2dSpriteAnimator>(Sprite("Sprite", go.transform).gameObject);
+            Trigger(go);
+            Animated("Sprite", go.transform);
             var player = Add<Player>(go);
             var fuse = Add<PlayerFuse>(Obj("Fuse", go.transform));
             SetAll(fuse, "fuseSegments", 4, "maxDistance", 0.15f, "fuseMinPercent", 0.2f, "segmentOffset", new Vector3(0f, 0.6f, 0f),
@@ -230,13 +262,12 @@ namespace Host
         Enemy EnemyPrefab(string name, bool seeker, GameObject particles)
         {
             var go = Prefab(name);
-            Trigger(go, 0.5f);
+            Trigger(go);
             var enemy = Add<Enemy>(go);
             var anims = Add<EnemyAnimations>(go);
             var body = Sprite("Sprite", go.transform);
-            Add<tk2dSpriteAnimator>(body.gameObject);
             var eyes = Sprite("Eyes", go.transform);
-            SetAll(anims, "animations", body.GetComponent<tk2dSpriteAnimator>(), "eyes", eyes);
+            SetAll(anims, "animations", Add<tk2dSpriteAnimator>(body.gameObject), "eyes", eyes);
             SetAll(enemy, "seeker", seeker, "movementSpeed", seeker ? 2f : 1.8f, "sprite", body, "eyes", eyes,
                 "shadow", Sprite("Shadow", go.transform), "enemyAnimations", anims,
                 "onKillParticleEffect", particles.GetComponent<ParticleSystem>());
@@ -248,7 +279,7 @@ namespace Host
         T Pickup<T>(string name) where T : Collectable
         {
             var go = Prefab(name);
-            Trigger(go, 0.5f);
+            Trigger(go);
             var item = Add<T>(go);
             var sprite = Sprite("Sprite", go.transform);
             if (item is Letter) Set(item, "text", Text("Text", go.transform));
@@ -262,9 +293,9 @@ namespace Host
         {
             var go = Obj("SplashScreen", Root.transform);
             var splash = Add<SplashScreen>(go);
-            JsonUtility.FromJsonOverwrite(Json("Splash.json"), splash);
+            FromJson("Splash.json", splash);
             var captions = new SplashCaptions();
-            JsonUtility.FromJsonOverwrite(Json("Splash.json"), captions);
+            FromJson("Splash.json", captions);
             var items = (SplashScreen.SplashItem[])Get(splash, "items");
             for (int i = 0; i < items.Length; i++)
             {
@@ -295,12 +326,17 @@ namespace Host
             var cycle = Add<ColourCycle>(play);
             cycle.ColourstoCycle = new[] { Color.red, Color.yellow, Color.green, Color.cyan, Color.blue, Color.magenta };
             cycle.Text = Text("PlayText", play.transform, "PLAY");
-            Button("Map", menu.transform, m, "PlayGame");
-            Button("Characters", menu.transform, m, "CharacterSelectButtonPressedInMenu");
+            Add<PulseScale>(cycle.Text.gameObject).AutoPlay = true;
+            Greyed(Button("Map", menu.transform, m, "PlayGame").gameObject);
+            Greyed(Button("Characters", menu.transform, m, "CharacterSelectButtonPressedInMenu").gameObject);
             var character = Obj("MenuCharacter", menu.transform);
             Add<AudioSource>(character);
             var menuCharacter = Add<MenuCharacter>(character);
-            Set(menuCharacter, "animations", Add<tk2dSpriteAnimator>(Sprite("Sprite", character.transform).gameObject));
+            Set(menuCharacter, "animations", Animated("Sprite", character.transform));
+            var z = Prefab("ZObject");
+            Add<tk2dTextMesh>(z).text = "Z";
+            Add<ZFloating>(z);
+            Comp<ZZZSpawner>("ZZZSpawner", character.transform).ZObject = z;
             SetAll(Menu, "MainMenu", menu, "PlayButton", play, "menuCharacter", menuCharacter,
                 "LighterHand", Obj("LighterHand", menu.transform).transform, "FuseFlame", Obj("FuseFlame", menu.transform, false));
 
@@ -318,7 +354,9 @@ namespace Host
         void BuildHud()
         {
             var inGame = Obj("InGame", Root.transform);
-            Button("ShieldButton", inGame.transform, Game.gameObject, "ApplyShield");
+            // HideOnBonus sits on the button's holder: hiding the button itself would also stop its Update.
+            var shieldHolder = Add<HideOnBonus>(Obj("ShieldButtonHolder", inGame.transform));
+            shieldHolder.ObjectToHide = Greyed(Button("ShieldButton", shieldHolder.transform, Game.gameObject, "ApplyShield").gameObject);
             Score("ShieldCount", inGame.transform, ScoreDisplay.ScoreTypeEnum.AmountOfShields);
             Score("Score", inGame.transform, ScoreDisplay.ScoreTypeEnum.In_Game_Score);
             Score("HighScore", inGame.transform, ScoreDisplay.ScoreTypeEnum.In_Game_Highscore);
@@ -347,7 +385,7 @@ namespace Host
             var passive = Obj("InGamePassive", Root.transform);
             var bits = Obj("BitCollection", passive.transform);
             SetAll(Add<BitCollection>(bits), "bits", Many(8, i => Sprite("BitSlot" + i, bits.transform)),
-                "particleEffect", Add<ParticleSystem>(Prefab("BitParticles")));
+                "particleEffect", Fx("BitParticles"));
             var fruits = Obj("FruitCollection", passive.transform);
             FillAudio(SetAll(Add<FruitCollection>(fruits), "fruits", Many(8, i => Sprite("FruitSlot" + i, fruits.transform))));
             var word = Obj("WordCollection", passive.transform);
@@ -375,12 +413,15 @@ namespace Host
             timer.TimerDisplayTextTransform = timerMesh.transform;
             Set(timer, "gameManager", Game);
             FillAudio(timer);
+            var portrait = Animated("FuseCharacter", inGame.transform);
+            SetAll(Add<FuseCharacter>(portrait.gameObject), "animations", portrait, "timer", timer);
+            var warning = Add<WarningIndicator>(Obj("WarningIndicator", inGame.transform));
+            warning.IndicationArrow = Renderer(Obj("WarningArrow", warning.transform));
+            warning.ExclamationMark = Renderer(Obj("WarningMark", warning.transform));
+            warning.timer = timer;
 
-            var startPopup = Obj("LevelStartPopUp", Root.transform);
-            var pop = Add<PopUpPanel>(startPopup);
-            var start = Obj("LevelStartPanel", startPopup.transform, false);
-            pop.DisplayPanel = start;
-            var st = start.transform;
+            var pop = PopUp<PopUpPanel>("LevelStart", Root.transform, out var st);
+            var start = st.gameObject;
             var set1 = Obj("ButtonSet1", st);
             var set2 = Obj("ButtonSet2", st);
             var levelStart = Add<LevelStart>(start);
@@ -402,10 +443,10 @@ namespace Host
         void BuildOverworld()
         {
             var root = Obj("Overworld", null);
-            MapCamera = LookAt("MapCamera", root.transform, Vector3.zero, 8f);
+            var camera = LookAt("MapCamera", root.transform, Vector3.zero, 8f);
             var mapGo = Obj("Map", root.transform);
-            Map = Add<Overworld>(mapGo);
-            Map.enabled = false;
+            var map = Add<Overworld>(mapGo);
+            map.enabled = false;
             var soon = Obj("ComingSoon", mapGo.transform, false);
             Text("ComingSoonText", soon.transform, "COMING SOON");
 
@@ -413,7 +454,7 @@ namespace Host
             Add<BoxCollider>(level);
             var lt = level.transform;
             var marker = Add<OverworldLevel>(level);
-            var stand = Add<tk2dSpriteAnimator>(Sprite("Character", lt).gameObject);
+            var stand = Animated("Character", lt);
             stand.gameObject.SetActive(false);
             SetAll(marker, "tile", Renderer(Obj("Tile", lt)), "text", Text("Number", lt), "banner", Obj("Banner", lt, false),
                 "characterSprite", stand, "starCost", Text("StarCost", lt), "stars", Many(3, i => Sprite("Star" + i, lt)),
@@ -425,11 +466,11 @@ namespace Host
             SetAll(Add<OverworldBonusLevel>(bonus), "tile", Renderer(Obj("Tile", bt)), "timer", Text("Timer", bt), "star", Obj("Star", bt).transform,
                 "locked", new Material { name = "Locked" }, "unlocked", new Material { name = "Unlocked" });
 
-            SetAll(Map, "comingSoon", soon, "greyscaleTheme", Get(Levels, "greyscaleTheme"), "camera", MapCamera,
+            SetAll(map, "comingSoon", soon, "greyscaleTheme", Get(Levels, "greyscaleTheme"), "camera", camera,
                 "scrollOffset", 0f, "scrollSpeed", 1f, "scrollThreshold", 20f, "scrollFriction", 0.9f,
                 "tilePrefab", Get(Levels, "tilePrefab"), "levelPrefab", marker, "bonusPrefab", bonus.GetComponent<OverworldBonusLevel>(),
                 "GameStartPopUp", Get(Game, "GameStartPopUp"));
-            Set(Game, "overworld", Map);
+            Set(Game, "overworld", map);
             Set(Menu, "Overworld", root);
         }
     }

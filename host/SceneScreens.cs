@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -33,17 +34,7 @@ namespace Host
         }
 
         // ---- helpers ----
-        T Comp<T>(string name, Transform parent, bool active = true) where T : Component => Add<T>(Obj(name, parent, active));
-        Transform Node(string name, Transform parent, bool active = true) => Obj(name, parent, active).transform;
         GameObject Btn(string name, Transform parent, Component target, string method) => Button(name, parent, target.gameObject, method).gameObject;
-        ParticleSystem Fx(string name) => Add<ParticleSystem>(Prefab(name));
-        T PopUp<T>(string name, Transform parent, out Transform panel) where T : PopUpPanel
-        {
-            var popup = Comp<T>(name, parent);
-            panel = Node(name + "Panel", popup.transform, false);
-            Set(popup, "DisplayPanel", panel.gameObject);
-            return popup;
-        }
         void BackKey(GameObject button) => Add<BackButtonHandler>(button);
         Transform At(Transform t, float x, float y = 0f) { t.localPosition = new Vector3(x, y, 0f); return t; }
 
@@ -95,7 +86,7 @@ namespace Host
         Transform TutChar(Component tutorial, string name, out tk2dSpriteAnimator anim)
         {
             var c = Node(name, tutorial.transform);
-            anim = Add<tk2dSpriteAnimator>(Sprite("Sprite", c).gameObject);
+            anim = Animated("Sprite", c);
             return c;
         }
 
@@ -188,6 +179,14 @@ namespace Host
             Btn("ResumeButton", menu, Menu, "TogglePause"); Btn("PauseQuitButton", menu, quit, "QuitButtonPressed");
             Btn("QuitYesButton", confirm, quit, "YesPressed"); Btn("QuitNoButton", confirm, quit, "NoPressed");
             Mute("PauseMusicMuteButton", menu, true, true); Mute("PauseSoundMuteButton", menu, false, true);
+            // The pause menu's character and its Animator, whose clip raised TriggerScreamAnim and PlayAnimation as events
+            // (MenuCharacter: "called from the animator of the character in the pause menu"); ClipEvents plays them in real time.
+            var pc = Obj("PauseCharacter", menu);
+            Set(Add<MenuCharacter>(pc), "animations", Animated("Sprite", pc.transform));
+            Add<Animator>(pc);
+            Add<ScreamAnimation>(pc).Characters.Add(pc);
+            Set(Add<tk2dAnimatorPlayer>(pc), "animator", Animated("PauseFuseFlame", pc.transform));
+            Add<ClipEvents>(pc).Events = new[] { (0.5f, "PlayAnimation"), (1f, "TriggerScreamAnim") };
             SetAll(Menu, "PauseButton", Btn("PauseButton", inGame, Menu, "TogglePause"), "PauseDisplay", display);
         }
 
@@ -195,7 +194,6 @@ namespace Host
         {
             var b = Button(name, parent, null, "ToggleMute");
             var m = Add<ToggleMuteButton>(b.gameObject);
-            b.sendMessageTarget = b.gameObject;
             string kind = music ? "Music" : "Sound";
             SetAll(m, "isMusicControl", music, "unMutedSprite", kind + "_On", "mutedSprite", kind + "_Off", "buttonSprite", Add<tk2dSprite>(b.gameObject),
                 "Manager", Menu, "HideRenderers", hide, "Colliders", new[] { b.GetComponent<Collider>() });
@@ -258,8 +256,8 @@ namespace Host
                 "button", pull, "overlay", Comp<Animator>("GatchaOverlay", t));
             FillAudio(gm);
             BackKey(Btn("GatchaCloseButton", t, gm, "AttemptClose"));
-            JsonUtility.FromJsonOverwrite(Json("prizes.json"), helper);
-            JsonUtility.FromJsonOverwrite(Json("prizes.json"), gm);
+            FromJson("prizes.json", helper);
+            FromJson("prizes.json", gm);
             gm.charactersInGatcha = gm.charactersInGatcha.Union(Characters.characters.Where(c => c.GatchaOnly).Select(c => c.CharacterID)).ToList();
             // The machine's animation raised Explode and GeneratePrize as events after "blow".
             anim.OnTrigger += trigger =>
@@ -290,7 +288,6 @@ namespace Host
 
             var b = Button("DailyRewardButton", main, null, "OnButtonPress");
             var drb = Add<DailyRewardButton>(b.gameObject);
-            b.sendMessageTarget = b.gameObject;
             Add<tk2dSprite>(b.gameObject);
             drb.BombIcon = Add<tk2dSpriteAnimator>(b.gameObject);
             drb.TimerText = Text("DailyRewardTimer", b.transform);
@@ -319,20 +316,38 @@ namespace Host
                 "CoinParticle", scrCoinFx, "CoinParticle2", scrCoinFx2,
                 "coinParticleAttractor", scrAttract1, "coinParticleAttractor2", scrAttract2);
             FillAudio(boost);
-            Btn("CoinBoostButton", main, boostPopup, "OpenPanelPressed");
 
             var bank = Btn("BoomBankButton", main, Menu, "PurchaseBoomBank");
             var fb = Btn("FacebookButton", main, Menu, "BeginFacebookConnection");
-            Btn("RestorePurchasesButton", main, Menu, "RestorePurchasesPressed");
-            Btn("BuyShieldsButton", main, Menu, "BuyShields");
-            Btn("LeaderboardButton", main, Menu, "HighscoresPressed");
-            Btn("AchievementsButton", main, Menu, "AchievementsPressed");
-            Btn("ShareButton", main, Menu, "SocialSharePressed");
+            var scores = Btn("LeaderboardButton", main, Menu, "HighscoresPressed");
+            var goals = Btn("AchievementsButton", main, Menu, "AchievementsPressed");
+            ForPlatform(scores, "Leaderboard"); ForPlatform(goals, "Achievements");
+            foreach (var b in new[] { Btn("CoinBoostButton", main, boostPopup, "OpenPanelPressed"), bank, fb, Btn("RestorePurchasesButton", main, Menu, "RestorePurchasesPressed"),
+                Btn("BuyShieldsButton", main, Menu, "BuyShields"), scores, goals, Btn("ShareButton", main, Menu, "SocialSharePressed") })
+                Greyed(b);
             SetAll(Menu, "CoinParticle", scrCoinFx, "CoinParticle2", scrCoinFx2, "ExplosionParticle", scrBoomFx,
                 "coinParticleAttractor", scrAttract1, "coinParticleAttractor2", scrAttract2, "BombObject", Obj("BoomBankBomb", bank.transform),
                 "FacebookButton", fb, "FacebookEarnCoinsText", Text("FacebookEarnText", fb.transform, "+500").gameObject,
                 "FacebookLoggedInText", Text("FacebookLogoutText", fb.transform, "LOG OUT").gameObject,
                 "FacebookLoggedoutText", Text("FacebookLoginText", fb.transform, "LOG IN").gameObject);
+        }
+
+        /// <summary>The button's icon names the platform's game service (generic off Android and iOS).</summary>
+        void ForPlatform(GameObject button, string icon) =>
+            SetAll(Add<SpriteForPlatform>(button), "android", icon + "_GooglePlay", "iOS", icon + "_GameCenter", "generic", icon);
+
+        /// <summary>Stand-in for an Animator clip's events: each time the object is enabled, sends each method after its delay (real time, so it runs while paused).</summary>
+        sealed class ClipEvents : MonoBehaviour
+        {
+            public (float time, string method)[] Events = new (float, string)[0];
+
+            void OnEnable() { foreach (var e in Events) StartCoroutine(Send(e.time, e.method)); }
+
+            IEnumerator Send(float time, string method)
+            {
+                yield return new WaitForSecondsRealtime(time);
+                gameObject.SendMessage(method, SendMessageOptions.RequireReceiver);
+            }
         }
 
         // ---- settings drawer, mute, credits, legal (J30-J35) ----
