@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Host;
 using UnityEngine;
@@ -44,6 +45,16 @@ public abstract class GameTest : IDisposable
         Start();
         Run("wait 5");
     }
+
+    protected static Details D => UserDetails.playerdetails;
+
+    protected static MenuManager.MenuStateEnum MenuState => MenuManager.Instance.MenuState;
+
+    /// <summary>The level's bits still to collect, the next one first.</summary>
+    protected List<Bit> Bits => (List<Bit>)SceneBuilder.Get(Game.Scene.Levels, "bits");
+
+    /// <summary>Map, tap story level n (1-based), PLAY on its start panel once the level is built.</summary>
+    protected void PlayStory(int level = 1) => Run("tap Map", "tap Level-" + level, "wait 3", "tap LevelPlay");
 
     /// <summary>Runs the commands in order and returns what they printed.</summary>
     protected string Run(params string[] commands)

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Host;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -9,16 +11,16 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class MenuJobsTests : GameTest
 {
-    static Details D => UserDetails.playerdetails;
-
     /// <summary>Plays bonus level 1 (needs HighestLevel 5): one swipe, then the 15 s timer ends on the result screen.</summary>
     void PlayBonusToResult()
     {
         Run("tap Map", "tap BonusLevel-1", "tap LevelPlay", "wait 3", "swipe north", "wait 20");
-        Assert.Equal(MenuManager.MenuStateEnum.LevelComplete, MenuManager.Instance.MenuState);
+        Assert.Equal(MenuManager.MenuStateEnum.LevelComplete, MenuState);
     }
 
     static GameObject Find(string name) => Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+
+    static AudioSource Music => GameObject.Find("MusicManager").GetComponent<AudioSource>();
 
     static string Later(double hours) => DateTime.UtcNow.AddHours(hours).ToBinary().ToString();
 
@@ -27,7 +29,7 @@ public class MenuJobsTests : GameTest
     {
         StartWith(("Currency", 1000), ("FreeGatchaTime", Later(5)));
         Run("tap GatchaOpenButton", "tap GatchaPullButton");
-        Assert.Equal(MenuManager.MenuStateEnum.Gatcha, MenuManager.Instance.MenuState);
+        Assert.Equal(MenuManager.MenuStateEnum.Gatcha, MenuState);
         Assert.Equal(700, D.Currency);
         int unlocked = CharacterManager.Instance.characters.Count(c => c.Unlocked), shields = D.amountOfShields;
         Assert.Contains("GatchaRedeemText: REDEEM", Run("wait 3", "show"));
@@ -205,32 +207,40 @@ public class MenuJobsTests : GameTest
     }
 
     [Fact]
-    public void J30_MusicMuteFlipsAndSurvivesRestart()
+    public void J30_MusicMuteStopsMusicAndSurvivesRestart()
     {
         StartWith();
-        Run("tap SettingsCogButton", "wait 1.5", "tap MusicMuteButton");
+        Assert.True(Music.isPlaying);
+        Run("tap SettingsCogButton", "wait 1.5", "tap MusicMuteButton", "wait 0.1");
         Assert.False(UserDetails.MusicOn);
         Assert.True(UserDetails.AudioOn);
+        Assert.False(Music.isPlaying);
         Assert.Equal("Music_Off", Find("MusicMuteButton").GetComponent<tk2dSprite>().CurrentSprite.name);
         Run("quit");
         Start();
         Run("wait 5");
         Assert.False(UserDetails.MusicOn);
-        Assert.False(GameObject.Find("MusicManager").GetComponent<AudioSource>().isPlaying);
-        Run("tap MusicMuteButton");
+        Assert.False(Music.isPlaying);
+        Run("tap MusicMuteButton", "wait 0.1");
         Assert.True(UserDetails.MusicOn);
+        Assert.True(Music.isPlaying);
     }
 
     [Fact]
-    public void J31_SoundMuteFlips()
+    public void J31_SoundMuteMutesEffectsButNotMusic()
     {
         StartWith();
+        var sfx = (List<AudioSource>)SceneBuilder.Get(Game.Scene.Music, "sfxSources");
         Run("tap SettingsCogButton", "wait 1.5", "tap SoundMuteButton");
         Assert.False(UserDetails.AudioOn);
         Assert.True(UserDetails.MusicOn);
         Assert.Equal("Sound_Off", Find("SoundMuteButton").GetComponent<tk2dSprite>().CurrentSprite.name);
+        Assert.NotEmpty(sfx);
+        Assert.DoesNotContain(Music, sfx);
+        Assert.True(sfx.All(s => s.mute) && !Music.mute && Music.isPlaying);
         Run("tap SoundMuteButton");
         Assert.True(UserDetails.AudioOn);
+        Assert.True(sfx.All(s => !s.mute));
     }
 
     [Fact]

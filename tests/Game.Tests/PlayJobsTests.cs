@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using Host;
 using UnityEngine;
 using Xunit;
 using State = MenuManager.MenuStateEnum;
@@ -8,11 +6,6 @@ using State = MenuManager.MenuStateEnum;
 /// <summary>One test per gameplay job J01-J14, driven through the host's scene and commands.</summary>
 public class PlayJobsTests : GameTest
 {
-    State MenuState => MenuManager.Instance.MenuState;
-
-    /// <summary>Map, tap a story level, PLAY on its start panel once the level is built.</summary>
-    void PlayStory(int level = 1) => Run("tap Map", "tap Level-" + level, "wait 3", "tap LevelPlay");
-
     /// <summary>
     /// Steers the player with swipes along the shortest path to the wanted fruit, else the head bit,
     /// until every bit is taken. Owned shields are used to get past enemies and a death is continued
@@ -21,13 +14,13 @@ public class PlayJobsTests : GameTest
     void CollectBits(int fruits = 0)
     {
         var levels = Game.Scene.Levels;
-        var bits = (List<Bit>)SceneBuilder.Get(levels, "bits");
+        var bits = Bits;
         for (int frame = 0; frame < 3000 && bits.Count > 0; frame++)
         {
             if (MenuState == State.InGame_Continue) Run("tap ContinueAdButton", "wait 1");
             Player player = levels.Player;
             if (player == null || MenuState != State.InGame_Active) break;
-            if (player.CanMove && !player.IsShielded && UserDetails.playerdetails.amountOfShields > 0) Run("tap ShieldButton");
+            if (player.CanMove && !player.IsShielded && D.amountOfShields > 0) Run("tap ShieldButton");
             var fruit = Game.Scene.Game.sessionStats.fruitsCollected < fruits ? UnityEngine.Object.FindObjectOfType<Fruit>() : null;
             int[] path = Pathfinding.Instance.PathToPosition(player.LevelPosition, fruit != null ? fruit.LevelPosition : bits[0].LevelPosition);
             eDirection way = path.Length > 1 ? Pathfinding.Instance.Direction(path[0], path[1]) : player.FacingDirection;
@@ -88,7 +81,7 @@ public class PlayJobsTests : GameTest
         Assert.Equal(State.InGame_Active, MenuState);
         Assert.True(UserDetails.ArcadeScore > 0);
         Assert.True(Game.Scene.Levels.Player != null);
-        Assert.Equal(8, ((List<Bit>)SceneBuilder.Get(Game.Scene.Levels, "bits")).Count);
+        Assert.Equal(8, Bits.Count);
     }
 
     [Fact]
@@ -114,9 +107,9 @@ public class PlayJobsTests : GameTest
         WaitFor(State.LevelComplete);
         string shown = Run("show");
         Assert.Contains("PASSED", shown);
-        Assert.Equal(1, UserDetails.playerdetails.HighestLevel);
-        Assert.NotEqual(0, UserDetails.playerdetails.levelStars[0]);
-        Assert.True(UserDetails.playerdetails.totalStars > 0);
+        Assert.Equal(1, D.HighestLevel);
+        Assert.NotEqual(0, D.levelStars[0]);
+        Assert.True(D.totalStars > 0);
         Assert.Equal(1, PlayerPrefs.GetInt("HighestLevel"));
     }
 
@@ -129,12 +122,12 @@ public class PlayJobsTests : GameTest
         Assert.Equal(State.PreGame_Display, MenuState);
         Assert.Contains("BONUS", Run("show"));
         Run("tap LevelPlay", "swipe north", "wait 1", "swipe east", "wait 1", "swipe south", "wait 1", "swipe west");
-        Assert.True(UserDetails.playerdetails.Currency > 0);
+        Assert.True(D.Currency > 0);
         string shown = Run("wait 20", "show");
         Assert.Equal(State.LevelComplete, MenuState);
         Assert.Contains("GameOverText: BONUS", shown);
-        Assert.Contains("BonusCoinsText: " + UserDetails.playerdetails.Currency, shown);
-        Assert.True(UserDetails.playerdetails.bonusLevelTimes[0] > DateTime.UtcNow.AddHours(23));
+        Assert.Contains("BonusCoinsText: " + D.Currency, shown);
+        Assert.True(D.bonusLevelTimes[0] > DateTime.UtcNow.AddHours(23));
         Assert.Contains("BonusLevel-1 waiting", Run("tap BonusBackButton", "show"));
     }
 
@@ -149,14 +142,14 @@ public class PlayJobsTests : GameTest
         Assert.True(Game.Scene.Levels.Player == null);
         Run("tap ContinuePayButton", "wait 0.5");
         Assert.Equal(State.InGame_Active, MenuState);
-        Assert.Equal(450, UserDetails.playerdetails.Currency);
+        Assert.Equal(450, D.Currency);
         Assert.True(Game.Scene.Levels.Player != null);
 
         Run("swipe north");
         WaitFor(State.InGame_Continue);
         Run("tap ContinueAdButton", "wait 1");
         Assert.Equal(State.InGame_Active, MenuState);
-        Assert.Equal(450, UserDetails.playerdetails.Currency);
+        Assert.Equal(450, D.Currency);
         Assert.True(Game.Scene.Levels.Player != null);
     }
 
@@ -166,7 +159,7 @@ public class PlayJobsTests : GameTest
         StartWith(("Shields", 2), ("FirstPlay", 0));
         PlayStory();
         Run("swipe north", "tap ShieldButton");
-        Assert.Equal(1, UserDetails.playerdetails.amountOfShields);
+        Assert.Equal(1, D.amountOfShields);
         Assert.True(Game.Scene.Levels.Player.IsShielded);
         Assert.Contains("ShieldCount: 1", Run("show"));
     }
@@ -197,7 +190,7 @@ public class PlayJobsTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(State.LevelComplete, MenuState);
         Assert.Contains("Failed", Run("show"));
-        Assert.Equal(0, UserDetails.playerdetails.HighestLevel);
+        Assert.Equal(0, D.HighestLevel);
     }
 
     [Fact]
@@ -217,7 +210,7 @@ public class PlayJobsTests : GameTest
         Assert.Contains("TitleText: ARCADE", Run("show"));
         Run("wait 5", "tap LevelPlay");
         Assert.True(Game.Scene.Levels.Player != null);
-        Assert.Equal(8, ((List<Bit>)SceneBuilder.Get(Game.Scene.Levels, "bits")).Count);
+        Assert.Equal(8, Bits.Count);
     }
 
     [Fact]
@@ -265,16 +258,21 @@ public class PlayJobsTests : GameTest
     }
 
     [Fact]
-    public void J14_BuyUnlocksCharacterWithCoins()
+    public void J14_BuyUnlocksCharacterWithCoins_OnlyWhenTheyCoverThePrice()
     {
-        StartWith(("Currency", 600));
+        StartWith(("Currency", 499));
         Run("tap Characters", "wait 1", "drag -150 0", "wait 1");
         string shown = Run("show");
         Assert.Contains("CharacterNameText: Coin Bomb", shown);
         Assert.Contains("CharacterPriceText: 500", shown);
+        var coinbomb = CharacterManager.Instance.ReturnCharacterById("coinbomb");
         Run("tap CharacterBuyButton", "wait 2");
-        Assert.Equal(100, UserDetails.playerdetails.Currency);
-        Assert.True(CharacterManager.Instance.ReturnCharacterById("coinbomb").Unlocked);
+        Assert.Equal(499, D.Currency);
+        Assert.False(coinbomb.Unlocked);
+        D.Currency = 600;
+        Run("tap CharacterBuyButton", "wait 2");
+        Assert.Equal(100, D.Currency);
+        Assert.True(coinbomb.Unlocked);
         Assert.Equal("coinbomb", CharacterManager.Instance.CurrentCharacter.CharacterID);
         Assert.Equal(1, PlayerPrefs.GetInt("CharacterUnlocked-coinbomb"));
         Run("tap CharacterPlayButton");

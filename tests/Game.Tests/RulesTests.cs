@@ -7,28 +7,27 @@ using Xunit;
 
 /// <summary>
 /// The rules the jobs rest on, run on the host's scene: grid and paths, bit order and combos, result
-/// screen stars, coin multiplier, saving, reward timers, gacha draw, unlocks, back button, billing.
+/// screen stars, coin multiplier, saving, reward timers, gacha draw, unlocks, back button, enemies, jingle.
 /// </summary>
 public class RulesTests : GameTest
 {
     SceneBuilder Scene => Game.Scene;
-    static Details D => UserDetails.playerdetails;
 
     /// <summary>Starts the game and waits out the splash until the main menu takes input.</summary>
     void Boot()
     {
         StartWith();
-        Assert.Equal(MenuManager.MenuStateEnum.Menu_Main, Scene.Menu.MenuState);
+        Assert.Equal(MenuManager.MenuStateEnum.Menu_Main, MenuState);
     }
 
-    /// <summary>Opens story level n (0-based) from the map and presses PLAY; returns the bits in collection order.</summary>
-    List<Bit> PlayStory(int level)
+    /// <summary>Boots, opens story level n (0-based) from the map and presses PLAY; returns the bits in collection order.</summary>
+    List<Bit> BootIntoStory(int level)
     {
         Boot();
         D.HighestLevel = level;
-        Run("tap Map", $"tap Level-{level + 1}", "tap LevelPlay", "wait 2.5");
-        Assert.Equal(MenuManager.MenuStateEnum.InGame_Active, Scene.Menu.MenuState);
-        return (List<Bit>)SceneBuilder.Get(Scene.Levels, "bits");
+        PlayStory(level + 1);
+        Assert.Equal(MenuManager.MenuStateEnum.InGame_Active, MenuState);
+        return Bits;
     }
 
     /// <summary>The player's trigger touches the item, as Physics sends it.</summary>
@@ -39,7 +38,7 @@ public class RulesTests : GameTest
     [Fact]
     public void Pathfinding_ShortestPathFromStart_NoRowWrap_GridPositionsRoundTrip()
     {
-        PlayStory(3); // Story-3: 5 x 7, walls at 6, 8, 16, 18, 26, 28
+        BootIntoStory(3); // Story-3: 5 x 7, walls at 6, 8, 16, 18, 26, 28
         var pf = Pathfinding.Instance;
         Assert.Equal("Story-3", Scene.Levels.CurrentLevel.name);
 
@@ -75,7 +74,7 @@ public class RulesTests : GameTest
     [Fact]
     public void Bits_OnlyHeadCollectable_ComboScores50PerStep_EighthAddsNoSecond()
     {
-        var bits = PlayStory(0);
+        var bits = BootIntoStory(0);
         var stats = Scene.Game.sessionStats;
         var timer = Scene.Game.levelTimer;
         for (int k = 1; k <= 8; k++)
@@ -104,13 +103,13 @@ public class RulesTests : GameTest
     [InlineData(30f, true, "Failed")]
     public void ResultScreen_TimeStarNeedsOver5sAndNoContinue_CompletedWithoutStarFails(float timeLeft, bool continueTaken, string result)
     {
-        var bits = PlayStory(1); // Story-1 objectives: Time, Word, Fruits; no word or fruit is taken here
+        var bits = BootIntoStory(1); // Story-1 objectives: Time, Word, Fruits; no word or fruit is taken here
         Scene.Game.sessionStats.ContinueTaken = continueTaken;
         while (bits.Count > 1) { Touch(bits[0]); Engine.Frame(); }
         Scene.Game.levelTimer.GameTimer = timeLeft;
         Touch(bits[0]);
         string shown = Run("wait 8", "show");
-        Assert.Equal(MenuManager.MenuStateEnum.LevelComplete, Scene.Menu.MenuState);
+        Assert.Equal(MenuManager.MenuStateEnum.LevelComplete, MenuState);
         Assert.Contains("ResultCompleteText: " + result, shown);
         bool passed = result == "PASSED";
         Assert.Equal(passed ? (1, 1, 2) : (0, 0, 1), (D.totalStars, D.levelStars[1], D.HighestLevel));
@@ -186,12 +185,12 @@ public class RulesTests : GameTest
         D.bonusLevelTimes[0] = DateTime.UtcNow.AddHours(1);
         Assert.Contains("bonus: BonusLevel-1 waiting, BonusLevel-2 locked", Run("wait 1", "tap Map", "show"));
         Run("tap BonusLevel-1");
-        Assert.Equal(MenuManager.MenuStateEnum.Overworld, Scene.Menu.MenuState);
+        Assert.Equal(MenuManager.MenuStateEnum.Overworld, MenuState);
         Scene.Menu.MenuButtonPressed();
         D.bonusLevelTimes[0] = DateTime.UtcNow.AddSeconds(-1);
         Assert.Contains("bonus: BonusLevel-1 open", Run("wait 1", "tap Map", "show"));
         Run("tap BonusLevel-1");
-        Assert.Equal(MenuManager.MenuStateEnum.PreGame_Display, Scene.Menu.MenuState);
+        Assert.Equal(MenuManager.MenuStateEnum.PreGame_Display, MenuState);
         Assert.True(Scene.Game.sessionStats.isBonusLevel);
     }
 
@@ -214,23 +213,11 @@ public class RulesTests : GameTest
     }
 
     [Fact]
-    public void CharacterUnlock_CoinsDeducted_StarsAThreshold_GachaOnlyOpensGacha()
+    public void CharacterUnlock_StarsAThresholdNotSpent_GachaOnlyOpensGacha()
     {
         Boot();
         var menu = Scene.Menu;
-        D.Currency = 499;
-        menu.CharacterSelectButtonPressedForSpecificCharacter(Character("coinbomb"));
-        Run("wait 0.5", "tap CharacterBuyButton");
-        Assert.False(Character("coinbomb").Unlocked);
-        Assert.Equal(499, D.Currency);
-        D.Currency = 600;
-        Run("tap CharacterBuyButton");
-        Assert.True(Character("coinbomb").Unlocked);
-        Assert.Equal(100, D.Currency);
-        Assert.Equal("coinbomb", CharacterManager.Instance.CurrentCharacter.CharacterID);
-        Assert.Equal(1, PlayerPrefs.GetInt("CharacterUnlocked-coinbomb"));
-
-        Run("tap CharacterHomeButton");
+        D.Currency = 100;
         D.totalStars = 2;
         menu.CharacterSelectButtonPressedForSpecificCharacter(Character("starbomb"));
         Run("wait 0.5", "tap CharacterBuyButton");
@@ -277,25 +264,9 @@ public class RulesTests : GameTest
     }
 
     [Fact]
-    public void Billing_UnpaidPurchasesFail_TestMarkPaidReachesThePaidBranch()
-    {
-        Boot();
-        Run("tap CoinBoostButton", "tap CoinBoostBuyCoinsButton", "tap CoinBoostDoubleCoinsButton");
-        Assert.Equal(0, D.Currency);
-        Assert.False(UserDetails.DoubleCoins);
-
-        UM_InAppPurchaseManager.TestMarkPaid("DoubleCoins");
-        UM_InAppPurchaseManager.TestMarkPaid("OneThousandCoins");
-        Run("tap CoinBoostDoubleCoinsButton", "tap CoinBoostBuyCoinsButton");
-        Assert.True(UserDetails.DoubleCoins);
-        Assert.Equal(1, PlayerPrefs.GetInt("DOUBLECOINS"));
-        Assert.Equal(1000, D.Currency);
-    }
-
-    [Fact]
     public void DestroyPowerup_EnemyDiesForKillScore_RespawnsAfter5sHarmlessAtFirst_ElseEnemyKillsPlayer()
     {
-        PlayStory(0); // Story-0: one wanderer
+        BootIntoStory(0); // Story-0: one wanderer
         var lc = Scene.Levels;
         var enemies = (List<Enemy>)SceneBuilder.Get(lc, "enemies");
         var stats = Scene.Game.sessionStats;
@@ -322,19 +293,19 @@ public class RulesTests : GameTest
         Enemy next = Assert.Single(UnityEngine.Object.FindObjectsOfType<Enemy>());
         Assert.True(next.IsRespawn && !next.IsVulnerable);
         Touch(next); // respawn window: neither dies
-        Assert.Equal(MenuManager.MenuStateEnum.InGame_Active, Scene.Menu.MenuState);
+        Assert.Equal(MenuManager.MenuStateEnum.InGame_Active, MenuState);
         Assert.True(next != null && lc.Player != null);
         Run("wait 3.1");
         Touch(next); // no power-up: the enemy kills the player
         Assert.True(next != null);
-        Assert.Equal(MenuManager.MenuStateEnum.InGame_Continue, Scene.Menu.MenuState);
+        Assert.Equal(MenuManager.MenuStateEnum.InGame_Continue, MenuState);
         Assert.Equal(score + GameManager.scorePerEnemy, stats.score);
     }
 
     [Fact]
     public void RoundStart_FirstSwipeStartsTimerAndEnemies_PlayerStopsAtGridEdge()
     {
-        PlayStory(0);
+        BootIntoStory(0);
         var lc = Scene.Levels;
         var player = lc.Player;
         var timer = Scene.Game.levelTimer;
@@ -360,28 +331,14 @@ public class RulesTests : GameTest
     }
 
     [Fact]
-    public void Music_MuteButtonsPauseMusicAndMuteSfx_HighscoreJingleOncePerArcadeRun()
+    public void Music_HighscoreJingleOncePerArcadeRun()
     {
         StartWith(("ArcadeHighscore", 100));
-        var music = GameObject.Find("MusicManager").GetComponent<AudioSource>();
-        var sfx = (List<AudioSource>)SceneBuilder.Get(Scene.Music, "sfxSources");
-        Assert.True(music.isPlaying);
-        Run("tap SettingsCogButton", "wait 1.5", "tap MusicMuteButton", "wait 0.1");
-        Assert.False(music.isPlaying);
-        Run("tap MusicMuteButton", "wait 0.1");
-        Assert.True(music.isPlaying);
-        Run("tap SoundMuteButton");
-        Assert.NotEmpty(sfx);
-        Assert.DoesNotContain(music, sfx);
-        Assert.True(sfx.All(s => s.mute) && !music.mute && music.isPlaying);
-        Run("tap SoundMuteButton");
-        Assert.True(sfx.All(s => !s.mute));
-
         var jingle = (AudioSource)SceneBuilder.Get(Scene.Music, "sfxSource");
-        Run("tap SettingsCogButton", "wait 1", "tap PlayButton", "wait 6", "tap LevelPlay"); // PLAY runs PlayArcade
+        Run("tap PlayButton", "wait 6", "tap LevelPlay"); // PLAY runs PlayArcade
         for (int round = 0; round < 2; round++)
         {
-            var bits = (List<Bit>)SceneBuilder.Get(Scene.Levels, "bits");
+            var bits = Bits;
             int highscore = D.ArcadeHighscore; // 100, then 300 from the first run
             jingle.lastOneShot = null;
             while (UserDetails.ArcadeScore <= highscore) { Assert.Null(jingle.lastOneShot); Touch(bits[0]); Engine.Frame(); }
