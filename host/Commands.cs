@@ -102,6 +102,11 @@ namespace Host
                     break;
                 }
             }
+            if (point.x < 0f || point.y < 0f || point.x > Screen.width || point.y > Screen.height)
+            {
+                Print($"tap {name}: off screen at {point.x:0},{point.y:0}");
+                return;
+            }
             Input.SetMousePosition(point);
             Input.SetMouseButton(0, true);
             Engine.Frame();

@@ -467,7 +467,7 @@ namespace Host
                 "locked", new Material { name = "Locked" }, "unlocked", new Material { name = "Unlocked" });
 
             SetAll(map, "comingSoon", soon, "greyscaleTheme", Get(Levels, "greyscaleTheme"), "camera", camera,
-                "scrollOffset", 0f, "scrollSpeed", 1f, "scrollThreshold", 20f, "scrollFriction", 0.9f,
+                "scrollOffset", -4f, "scrollSpeed", 1f, "scrollThreshold", 20f, "scrollFriction", 0.9f,
                 "tilePrefab", Get(Levels, "tilePrefab"), "levelPrefab", marker, "bonusPrefab", bonus.GetComponent<OverworldBonusLevel>(),
                 "GameStartPopUp", Get(Game, "GameStartPopUp"));
             Set(Game, "overworld", map);
