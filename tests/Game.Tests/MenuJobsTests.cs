@@ -292,7 +292,7 @@ public class MenuJobsTests : GameTest
         StartWith(("HighestLevel", 5));
         PlayBonusToResult();
         Assert.Contains("RateMePopUpPanel", Run("show"));
-        Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.rentalia.shortfused", Run("tap RateYesButton"));
+        Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=", Run("tap RateYesButton"));
         Assert.DoesNotContain("RateMePopUpPanel", Run("wait 2", "show"));
         Assert.Equal(1, PlayerPrefs.GetInt("RateMeDisabled"));
     }

@@ -244,10 +244,10 @@ public class PlayJobsTests : GameTest
     [Fact]
     public void J13_CarouselSelectsAnotherUnlockedCharacter()
     {
-        StartWith(("CharacterUnlocked-coinbomb", 1), ("SelectedCharacter", "bomby"));
+        StartWith(("CharacterUnlocked-coinbomb", 1), ("SelectedCharacter", "classicbomb"));
         Run("tap Characters", "wait 1");
         Assert.Equal(State.Menu_CharacterSelection, MenuState);
-        Assert.Contains("CharacterNameText: Bomby", Run("show"));
+        Assert.Contains("CharacterNameText: Classic Bomb", Run("show"));
         Run("drag -150 0", "wait 1");
         Assert.Contains("CharacterNameText: Coin Bomb", Run("show"));
         Run("tap CharacterPlayButton");

@@ -133,7 +133,7 @@ public class RulesTests : GameTest
         var coins = UnityEngine.Object.FindObjectsOfType<Coin>();
         Touch(coins[0]);
         Assert.Equal((4, 4), (D.Currency, Scene.Game.sessionStats.coinsCollected));
-        CharacterManager.Instance.SelectCharacter(Character("bomby"));
+        CharacterManager.Instance.SelectCharacter(Character("classicbomb"));
         Touch(coins[1]);
         Assert.Equal((6, 6), (D.Currency, Scene.Game.sessionStats.coinsCollected));
     }
