@@ -18,7 +18,7 @@ public abstract class GameTest : IDisposable
     protected readonly StringWriter Output = new StringWriter();
     protected GameHost Game;
 
-    /// <summary>Starts (or restarts) the game; with seenTutorial the first run skips the tutorial.</summary>
+    /// <summary>Starts (or restarts) the game with seeded random draws; with seenTutorial the first run skips the tutorial.</summary>
     protected GameHost Start(bool seenTutorial = true)
     {
         if (seenTutorial && !File.Exists(Path.Combine(Prefs, "PlayerPrefs.txt"))) {
@@ -26,6 +26,8 @@ public abstract class GameTest : IDisposable
             PlayerPrefs.SetInt("TutorialShown", 1);
             PlayerPrefs.Save();
         }
+        // The same draws every run, so a test's level layout does not change between runs.
+        UnityEngine.Random.InitState(1);
         return Game = GameHost.Start(Prefs, Output);
     }
 

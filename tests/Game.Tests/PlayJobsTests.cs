@@ -121,7 +121,7 @@ public class PlayJobsTests : GameTest
         Run("tap BonusLevel-1");
         Assert.Equal(State.PreGame_Display, MenuState);
         Assert.Contains("BONUS", Run("show"));
-        Run("tap LevelPlay", "swipe north", "wait 1", "swipe east", "wait 1", "swipe south", "wait 1", "swipe west");
+        Run("tap LevelPlay", "wait 3", "swipe north", "wait 1", "swipe east", "wait 1", "swipe south", "wait 1", "swipe west", "wait 1");
         Assert.True(D.Currency > 0);
         string shown = Run("wait 20", "show");
         Assert.Equal(State.LevelComplete, MenuState);
