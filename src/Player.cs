@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -126,29 +125,14 @@ public class Player : MonoBehaviour, ILevelPosition {
     public void ApplyShieldPowerUp() {
         IsShielded = true;
         shieldTimer = Powerup.GetPowerupDuration(Powerup.ePowerupType.Shield);
-        foreach (Action handler in Alive(OnShieldApplied)) {
-            handler();
-        }
-    }
-
-    /// <summary>
-    /// Some listeners never unsubscribe, so handlers of destroyed objects are skipped.
-    /// </summary>
-    private static IEnumerable<T> Alive<T>(T handlers) where T : Delegate {
-        if (handlers == null) {
-            yield break;
-        }
-        foreach (Delegate handler in handlers.GetInvocationList()) {
-            UnityEngine.Object target = handler.Target as UnityEngine.Object;
-            if (ReferenceEquals(target, null) || target != null) {
-                yield return (T)handler;
-            }
+        if (OnShieldApplied != null) {
+            OnShieldApplied();
         }
     }
 
     private void Raise(Action<Player> handlers) {
-        foreach (Action<Player> handler in Alive(handlers)) {
-            handler(this);
+        if (handlers != null) {
+            handlers(this);
         }
     }
 
