@@ -56,9 +56,7 @@ public class ContinueOverlay : MonoBehaviour {
 		// Throws if continuesUsed is at or past the number of ContinueCosts entries.
 		int price = ContinueCosts[continuesUsed];
 
-		// Strictly less than, so a balance exactly equal to the price can't pay. This matches
-		// hasEnoughMoney in OnEnable.
-		if (price < UserDetails.playerdetails.Currency) {
+		if (price <= UserDetails.playerdetails.Currency) {
 			UserDetails.playerdetails.Currency -= price;
 
 			Continue();
@@ -195,7 +193,7 @@ public class ContinueOverlay : MonoBehaviour {
 
         #region Pricing
         int price = ContinueCosts[continuesUsed];
-        bool hasEnoughMoney = price < UserDetails.playerdetails.Currency;
+        bool hasEnoughMoney = price <= UserDetails.playerdetails.Currency;
         #endregion
 
         #region Initialise GUI

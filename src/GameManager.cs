@@ -304,6 +304,7 @@ public class GameManager : MonoBehaviour
         }
 
         sessionStats.isBonusLevel = true;
+        UserDetails.TutorialActive = false;
         levelTimer.Reset ();
         CurrentLevel = level;
         cloudController.StartBonusCycle ();
@@ -349,7 +350,7 @@ public class GameManager : MonoBehaviour
             if (UserDetails.ArcadeScore > UserDetails.playerdetails.ArcadeHighscore)
             {
                 // Called on every scoring event while the high score is exceeded. Any single-play
-                // guard lives in MusicManager (AlreadyReachedHighScore is cleared in PlayArcade).
+                // guard lives in MusicManager (AlreadyReachedHighScore is cleared in PlayArcade and ResetArcade).
                 MusicManager.Instance.PlayHighscoresJingle();
             }
         }

@@ -668,6 +668,7 @@ public class LevelComplete : MonoBehaviour
         UserDetails.ArcadeLetters = 0;
         UserDetails.ArcadeScore = 0;
         UserDetails.ArcadeLevel = 0;
+        MusicManager.Instance.AlreadyReachedHighScore = false;
 
     }
 
@@ -719,8 +720,8 @@ public class LevelComplete : MonoBehaviour
 
     public void NextButton()
     {
-        // At level 99 or higher there is no next level and the player goes to the main menu.
-        if (GameManager.Instance.CurrentLevel < 99)
+        // At the last level there is no next level and the player goes to the main menu.
+        if (GameManager.Instance.CurrentLevel < GameManager.Instance.LevelCount - 1)
         {
             int newLevel = GameManager.Instance.CurrentLevel + 1;
             Level level = GameManager.Instance.Levels[newLevel];

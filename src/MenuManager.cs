@@ -685,7 +685,7 @@ public class MenuManager : MonoBehaviour, IBackButtonHandler
 
     void OnApplicationPause(bool isPaused)
     {
-        if (isPaused)
+        if (isPaused && !GamePaused)
         {
             TogglePause();
         }

@@ -296,9 +296,10 @@ public class Overworld : MonoBehaviour
 					// Handle standard level
 					OverworldLevel levelObject = hit.transform.GetComponent<OverworldLevel>();
 					if (levelObject) {
-						Level level = GameManager.Instance.Levels[levelObject.Level];
+						// Greyed slots past the level count have no level and stay locked.
+						Level level = levelObject.Level < GameManager.Instance.LevelCount ? GameManager.Instance.Levels[levelObject.Level] : null;
 
-						if(level.RequiresCharacter)
+						if(level && level.RequiresCharacter)
 						{
 							// Tapping a character level with a different character opens character
 							// select, and the start below still depends on IsUnlocked.

@@ -1,4 +1,5 @@
 using System;
+using Host;
 using UnityEngine;
 using Xunit;
 using State = MenuManager.MenuStateEnum;
@@ -92,6 +93,11 @@ public class PlayJobsTests : GameTest
         Assert.Equal(State.Overworld, MenuState);
         Assert.Contains("map: Level-1 open (current), Level-2 locked, Level-3 locked, Level-4 locked, Level-5 locked", shown);
         Assert.Contains("bonus: BonusLevel-1 locked, BonusLevel-2 locked", shown);
+        // A greyed slot past the data levels is locked and leaves the map working.
+        Run("tap Level-6");
+        Assert.Equal("negativeSound", ((AudioSource)SceneBuilder.Get(Game.Scene.Music, "sfxSource")).lastOneShot?.name);
+        Run("tap Level-1");
+        Assert.Equal(State.PreGame_Display, MenuState);
     }
 
     [Fact]
@@ -134,7 +140,7 @@ public class PlayJobsTests : GameTest
     [Fact]
     public void J06_DeathOffersContinue_PayCoinsOrWatchVideoBringsPlayerBack()
     {
-        StartWith(("Currency", 500));
+        StartWith(("Currency", 50));
         PlayStory();
         Run("swipe north");
         WaitFor(State.InGame_Continue);
@@ -142,14 +148,14 @@ public class PlayJobsTests : GameTest
         Assert.True(Game.Scene.Levels.Player == null);
         Run("tap ContinuePayButton", "wait 0.5");
         Assert.Equal(State.InGame_Active, MenuState);
-        Assert.Equal(450, D.Currency);
+        Assert.Equal(0, D.Currency);
         Assert.True(Game.Scene.Levels.Player != null);
 
         Run("swipe north");
         WaitFor(State.InGame_Continue);
         Run("tap ContinueAdButton", "wait 1");
         Assert.Equal(State.InGame_Active, MenuState);
-        Assert.Equal(450, D.Currency);
+        Assert.Equal(0, D.Currency);
         Assert.True(Game.Scene.Levels.Player != null);
     }
 
@@ -169,7 +175,7 @@ public class PlayJobsTests : GameTest
     {
         StartWith();
         PlayStory();
-        string shown = Run("tap PauseButton", "show");
+        string shown = Run("tap PauseButton", "pause", "resume", "show"); // the app's background trip keeps the pause
         Assert.Equal(0f, Time.timeScale);
         Assert.Contains("PauseDisplay", shown);
         Assert.Contains("PausedText: PAUSED", shown);
@@ -224,13 +230,24 @@ public class PlayJobsTests : GameTest
         Assert.Equal(State.PreGame_Display, MenuState);
         Assert.Equal(1, GameManager.Instance.CurrentLevel);
         Assert.Contains("Level 2", Run("show"));
+
+        // NEXT after the last story level goes to the main menu.
+        Run("quit");
+        StartWith(("HighestLevel", 4), ("Shields", 99), ("CharacterUnlocked-starbomb", 1), ("SelectedCharacter", "starbomb"));
+        PlayStory(5);
+        CollectBits(fruits: 1);
+        WaitFor(State.LevelComplete);
+        Run("wait 1", "tap NextButton");
+        Assert.Equal(State.Menu_Main, MenuState);
     }
 
     [Fact]
     public void J12_StartPanelAndResultScreenLeaveToMapOrHome()
     {
-        StartWith();
-        Run("tap Map", "tap Level-1", "tap LevelBack");
+        StartWith(("HighestLevel", 5));
+        Run("tap Map", "tap BonusLevel-1", "tap LevelBack");
+        Assert.Equal(State.Overworld, MenuState);
+        Run("tap Level-1", "tap LevelBack");
         Assert.Equal(State.Overworld, MenuState);
         Run("tap Level-1", "tap LevelMenu");
         Assert.Equal(State.Menu_Main, MenuState);

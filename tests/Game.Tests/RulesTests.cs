@@ -336,10 +336,10 @@ public class RulesTests : GameTest
         StartWith(("ArcadeHighscore", 100));
         var jingle = (AudioSource)SceneBuilder.Get(Scene.Music, "sfxSource");
         Run("tap PlayButton", "wait 6", "tap LevelPlay"); // PLAY runs PlayArcade
-        for (int round = 0; round < 2; round++)
+        for (int round = 0; round < 3; round++)
         {
             var bits = Bits;
-            int highscore = D.ArcadeHighscore; // 100, then 300 from the first run
+            int highscore = D.ArcadeHighscore; // 100, then 300 and 750 from the runs before
             jingle.lastOneShot = null;
             while (UserDetails.ArcadeScore <= highscore) { Assert.Null(jingle.lastOneShot); Touch(bits[0]); Engine.Frame(); }
             Assert.Equal("highscoreJingle", jingle.lastOneShot?.name);
@@ -347,8 +347,10 @@ public class RulesTests : GameTest
             Touch(bits[0]); // passes the high score again: no second jingle
             Assert.Null(jingle.lastOneShot);
             Assert.True(Scene.Music.AlreadyReachedHighScore);
-            if (round == 0) Run("tap PauseButton", "tap PauseQuitButton", "tap QuitYesButton", "wait 5", "tap ArcadeHomeButton", "wait 2", "tap PlayButton", "wait 6", "tap LevelPlay"); // PLAY runs PlayArcade
+            if (round < 2) Run("tap PauseButton", "tap PauseQuitButton", "tap QuitYesButton", "wait 5");
+            if (round == 0) Run("tap ArcadeHomeButton", "wait 2", "tap PlayButton", "wait 6", "tap LevelPlay"); // PLAY runs PlayArcade
+            if (round == 1) Run("tap ArcadeReplayButton", "wait 7", "tap LevelPlay"); // Replay runs ResetArcade
         }
-        Assert.Equal(300, D.ArcadeHighscore);
+        Assert.Equal(750, D.ArcadeHighscore);
     }
 }
