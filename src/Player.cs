@@ -68,7 +68,6 @@ public class Player : MonoBehaviour, ILevelPosition {
 
     public void Spawn() {
         UserDetails.PlayerMoved = false;
-        WaitingForInput = true;
         currentTile = LevelPosition;
         CharacterManager characters = CharacterManager.Instance;
         if (animator != null && characters != null && characters.CurrentCharacter != null) {

@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-public enum GoEaseType
-{
-    Linear, SineIn, SineOut, SineInOut, QuadIn, QuadOut, QuadInOut, ExpoIn, ExpoOut, ExpoInOut,
-    CircIn, CircOut, CircInOut, BackIn, BackOut, BackInOut, BounceIn, BounceOut, BounceInOut
-}
+/// <summary>The eases the game names; (value - 1) / 3 is the curve family, (value - 1) % 3 in, out or in-out.</summary>
+public enum GoEaseType { Linear, SineIn, QuadOut = 5, QuadInOut, ExpoIn, CircInOut = 12, BackIn, BackOut, BounceInOut = 18 }
 
 public enum GoLoopType { PingPong }
 

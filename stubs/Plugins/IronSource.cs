@@ -16,19 +16,9 @@ public class IronSourceConfig
     public void setClientSideCallbacks(bool status) { }
 }
 
-public class IronSourceError
-{
-    public string Description { get; }
+public class IronSourceError { }
 
-    public IronSourceError(string description) => Description = description;
-}
-
-public class IronSourcePlacement
-{
-    public string PlacementName { get; }
-
-    public IronSourcePlacement(string placementName) => PlacementName = placementName;
-}
+public class IronSourcePlacement { }
 
 public static class IronSourceEvents
 {
@@ -45,13 +35,13 @@ public static class IronSourceEvents
     public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
 
     /// <summary>Opened, started, ended, rewarded, closed: one per frame from the next frame on.</summary>
-    internal static void PlayRewardedVideo(string placementName, Action done)
+    internal static void PlayRewardedVideo(Action done)
     {
         ServiceRunner.Steps(
             () => ServiceRunner.Live(ref onRewardedVideoAdOpenedEvent)?.Invoke(),
             () => ServiceRunner.Live(ref onRewardedVideoAdStartedEvent)?.Invoke(),
             () => ServiceRunner.Live(ref onRewardedVideoAdEndedEvent)?.Invoke(),
-            () => ServiceRunner.Live(ref onRewardedVideoAdRewardedEvent)?.Invoke(new IronSourcePlacement(placementName)),
+            () => ServiceRunner.Live(ref onRewardedVideoAdRewardedEvent)?.Invoke(new IronSourcePlacement()),
             () => { done(); ServiceRunner.Live(ref onRewardedVideoAdClosedEvent)?.Invoke(); });
     }
 
@@ -82,11 +72,11 @@ public class IronSource
         ServiceRunner.Touch();
         if (playing)
         {
-            IronSourceEvents.RewardedVideoShowFailed(new IronSourceError("a video is already showing"));
+            IronSourceEvents.RewardedVideoShowFailed(new IronSourceError());
             return;
         }
         playing = true;
         ServiceRunner.Log("ironSource: rewarded video " + placementName);
-        IronSourceEvents.PlayRewardedVideo(placementName, () => playing = false);
+        IronSourceEvents.PlayRewardedVideo(() => playing = false);
     }
 }

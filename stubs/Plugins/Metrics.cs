@@ -1,4 +1,4 @@
-// Stand-in for the private RentaLia.BI metrics library and UnityCommon.Device: events recorded and printed, no server.
+// Stand-in for the game's private metrics library and its Device values: events printed, no server.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,9 +10,6 @@ namespace RentaLia.BI
 
     public static class Metrics
     {
-        /// <summary>Every logged event: name and its data as text.</summary>
-        public static readonly List<KeyValuePair<string, string>> Events = new List<KeyValuePair<string, string>>();
-
         public static string ArtemisEndpoint(string gameName) => "https://metrics.invalid/" + gameName;
 
         public static void SetDeviceInformation(string platform, string osVersion, string model, string appVersion, string appIdentifier, string language, IDictionary<string, string> ids)
@@ -24,7 +21,6 @@ namespace RentaLia.BI
         public static void LogEvent(string eventName, object data, MetricsPriority priority)
         {
             string text = data is IEnumerable<KeyValuePair<string, object>> pairs ? string.Join(", ", pairs) : data?.ToString() ?? "";
-            Events.Add(new KeyValuePair<string, string>(eventName, text));
             ServiceRunner.Log($"Metrics: {eventName} {text}");
         }
     }

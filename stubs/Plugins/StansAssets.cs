@@ -72,7 +72,7 @@ public interface UM_InAppClient
 
 /// <summary>
 /// Local store: connects at once, every purchase answers unpaid (failed) unless a test called
-/// TestMarkPaid for that product; a restore finds nothing. State is cleared by Engine.Reset.
+/// TestMarkPaid for that product; a restore prints what is owned. State is cleared by Engine.Reset.
 /// </summary>
 public static class UM_InAppPurchaseManager
 {
@@ -164,7 +164,7 @@ public static class UM_InAppPurchaseManager
 
         public void RestorePurchases()
         {
-            ServiceRunner.Log("Billing: restore found nothing");
+            ServiceRunner.Log("Billing: restore found " + (Owned.Count > 0 ? string.Join(", ", Owned) : "nothing"));
             ServiceRunner.Live(ref OnRestoreFinished)?.Invoke(new UM_BaseResult { IsSucceeded = true });
         }
     }
@@ -172,7 +172,7 @@ public static class UM_InAppPurchaseManager
 
 public enum UM_ConnectionState { UNDEFINED, CONNECTING, CONNECTED, DISCONNECTED }
 
-/// <summary>Game services: connects at once; scores, achievements and shown UIs are recorded and printed.</summary>
+/// <summary>Game services: connects at once; scores, achievements and shown UIs are printed.</summary>
 public class UM_GameServiceManager : Singleton<UM_GameServiceManager>
 {
     static Action<UM_ConnectionState> onState;
@@ -185,10 +185,6 @@ public class UM_GameServiceManager : Singleton<UM_GameServiceManager>
         remove { onState -= value; }
     }
 
-    public readonly List<KeyValuePair<string, long>> Scores = new List<KeyValuePair<string, long>>();
-    public readonly List<string> Achievements = new List<string>();
-    public readonly List<string> ShownUIs = new List<string>();
-
     public bool IsConnected { get; private set; }
 
     public void Connect()
@@ -198,27 +194,13 @@ public class UM_GameServiceManager : Singleton<UM_GameServiceManager>
         ServiceRunner.Live(ref onState)?.Invoke(UM_ConnectionState.CONNECTED);
     }
 
-    public void SubmitScore(string LeaderboardId, long score)
-    {
-        Scores.Add(new KeyValuePair<string, long>(LeaderboardId, score));
-        ServiceRunner.Log($"GameServices: score {score} on {LeaderboardId}");
-    }
+    public void SubmitScore(string LeaderboardId, long score) => ServiceRunner.Log($"GameServices: score {score} on {LeaderboardId}");
 
-    public void UnlockAchievement(string id)
-    {
-        Achievements.Add(id);
-        ServiceRunner.Log("GameServices: achievement " + id);
-    }
+    public void UnlockAchievement(string id) => ServiceRunner.Log("GameServices: achievement " + id);
 
-    public void ShowAchievementsUI() => Show("achievements");
+    public void ShowAchievementsUI() => ServiceRunner.Log("GameServices: shows achievements");
 
-    public void ShowLeaderBoardsUI() => Show("leaderboards");
-
-    void Show(string ui)
-    {
-        ShownUIs.Add(ui);
-        ServiceRunner.Log("GameServices: shows " + ui);
-    }
+    public void ShowLeaderBoardsUI() => ServiceRunner.Log("GameServices: shows leaderboards");
 }
 
 /// <summary>Local notifications: scheduled ones are kept by id and printed.</summary>

@@ -1,8 +1,6 @@
 // Stand-in for 2D Toolkit (tk2d): sprites, text meshes, animators and UI buttons that keep plain state, no rendering.
 using UnityEngine;
 
-namespace tk2dRuntime { public interface ISpriteCollectionForceBuild { } }
-
 public class tk2dSpriteCollectionData : MonoBehaviour { }
 
 public class tk2dSpriteCollection : MonoBehaviour { public tk2dSpriteCollectionData spriteCollection; }
@@ -48,15 +46,12 @@ public class tk2dSpriteAnimation : MonoBehaviour { }
 public class tk2dSpriteAnimator : MonoBehaviour
 {
     [SerializeField] tk2dSpriteAnimation library;
-    /// <summary>Stand-in: name of the current (or default) clip.</summary>
-    public string CurrentClipName;
-    public bool Playing { get; private set; }
 
     public tk2dSpriteAnimation Library { get => library; set => library = value; }
     public tk2dBaseSprite Sprite => GetComponent<tk2dBaseSprite>();
-    public void Play() => Playing = true;
-    public void Play(string name) { CurrentClipName = name; Playing = true; }
-    public void Stop() => Playing = false;
+    public void Play() { }
+    public void Play(string name) { }
+    public void Stop() { }
 }
 
 public class tk2dCamera : MonoBehaviour

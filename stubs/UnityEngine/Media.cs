@@ -10,7 +10,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
+        public float pitch = 1f;
         public bool mute, loop;
         public bool isPlaying { get; private set; }
         public AudioClip lastOneShot; // stand-in only: the last clip given to PlayOneShot

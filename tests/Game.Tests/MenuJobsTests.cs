@@ -193,7 +193,6 @@ public class MenuJobsTests : GameTest
     {
         StartWith();
         Assert.Contains("GameServices: shows achievements", Run("tap AchievementsButton"));
-        Assert.Contains("achievements", UM_GameServiceManager.Instance.ShownUIs);
     }
 
     [Fact]
