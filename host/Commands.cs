@@ -71,8 +71,10 @@ namespace Host
         }
 
         /// <summary>
-        /// A button is clicked; any other object gets a mouse press and release at its screen point, through
-        /// a camera whose ray hits it, preferring one in the object's own hierarchy (the map camera for map markers).
+        /// A button is clicked if it is on screen through the camera that draws it (the nearest one hanging beside one
+        /// of its ancestors: the UI camera, the carousel's camera); any other object gets a mouse press and release at
+        /// its screen point, through a camera whose ray hits it, preferring one in the object's own hierarchy (the map
+        /// camera for map markers).
         /// </summary>
         void Tap(string name)
         {
@@ -82,6 +84,12 @@ namespace Host
             var button = target.GetComponent<tk2dUIItem>();
             if (button != null)
             {
+                var ancestors = new List<Transform>();
+                for (var t = target.transform; t != null; t = t.parent) ancestors.Add(t);
+                Camera drawing = Object.FindObjectsOfType<Camera>().Where(c => ancestors.Contains(c.transform.parent))
+                    .OrderBy(c => ancestors.IndexOf(c.transform.parent)).FirstOrDefault() ?? Scene.MainCamera;
+                Vector3 at = drawing.WorldToScreenPoint(target.transform.position);
+                if (OffScreen(at)) { Print($"tap {name}: off screen at {at.x:0},{at.y:0}"); return; }
                 var collider = target.GetComponent<Collider>();
                 bool live = button.enabled && (collider == null || collider.enabled);
                 if (live) button.SimulateClick();
@@ -102,7 +110,7 @@ namespace Host
                     break;
                 }
             }
-            if (point.x < 0f || point.y < 0f || point.x > Screen.width || point.y > Screen.height)
+            if (OffScreen(point))
             {
                 Print($"tap {name}: off screen at {point.x:0},{point.y:0}");
                 return;
@@ -115,6 +123,8 @@ namespace Host
             Engine.Frame();
             Print($"tap {name}: pressed at {point.x:0},{point.y:0} through {camera.name}");
         }
+
+        static bool OffScreen(Vector3 point) => point.x < 0f || point.y < 0f || point.x > Screen.width || point.y > Screen.height;
 
         /// <summary>Mouse press at the screen centre, moved by (dx, dy) pixels over 5 frames, then released.</summary>
         void Drag(float dx, float dy)

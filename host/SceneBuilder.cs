@@ -143,6 +143,10 @@ namespace Host
             MainCamera = LookAt("Main Camera", null, Vector3.zero, 6f);
             Root = Obj("UI", null);
             Root.transform.position = new Vector3(0f, 500f, 0f);
+            // The UI camera faces the UI at 100 px a unit, so panels the game slides 5 units or more aside are off screen.
+            var uiCamera = Comp<Camera>("UICamera", Root.transform);
+            uiCamera.orthographicSize = 6.4f;
+            uiCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
 
             var clouds = Add<CloudSpriteController>(Obj("Clouds", null));
             for (int i = 0; i < 3; i++) Sprite("Cloud" + i, clouds.transform);
@@ -152,7 +156,7 @@ namespace Host
             Game = Add<GameManager>(gm);
             Menu = Add<MenuManager>(Obj("MenuManager", null));
             FillAudio(Menu);
-            SetAll(Menu, "GamePaused", false, "shieldCost", 100, "numberOfShieldsToBuy", 3);
+            SetAll(Menu, "GamePaused", false, "shieldCost", 100, "numberOfShieldsToBuy", 3, "shareTexture", new Texture2D { name = "ShareImage" });
             // The main camera's setup: CameraView puts it back where LookAt did and CameraScaler keeps scale 1
             // (min = max), so taps still project through it unchanged; the background eases to the theme's colour.
             var cam = MainCamera.gameObject;
@@ -429,9 +433,10 @@ namespace Host
             Button("LevelBack", set1.transform, start, "BackButton");
             Button("LevelMenu", set1.transform, start, "MenuButton");
             Button("LevelPlay", set2.transform, start, "PlayButton");
-            SetAll(levelStart, "NormalDisplay", Obj("NormalDisplay", st), "BonusDisplay", Obj("BonusDisplay", st), "ArcadeDisplay", Obj("ArcadeDisplay", st),
-                "titleText", Text("TitleText", st), "GameStartPopUp", pop, "stars", Many(3, i => Sprite("Star" + i, st)),
-                "objectiveText", Many(3, i => Text("Objective" + i, st)), "SmallS", Text("SmallS", st, "s"),
+            var normal = Node("NormalDisplay", st);
+            SetAll(levelStart, "NormalDisplay", normal.gameObject, "BonusDisplay", Obj("BonusDisplay", st), "ArcadeDisplay", Obj("ArcadeDisplay", st),
+                "titleText", Text("TitleText", st), "GameStartPopUp", pop, "stars", Many(3, i => Sprite("Star" + i, normal)),
+                "objectiveText", Many(3, i => Text("Objective" + i, normal)), "SmallS", Text("SmallS", normal, "s"),
                 "ButtonSet1", set1, "ButtonSet2", set2, "GetReadyText", getReady);
 
             SetAll(Game, "powerupRunningOut", power, "levelTimer", timer, "completeText", complete, "getreadyText", getReady,

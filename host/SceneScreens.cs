@@ -138,6 +138,10 @@ namespace Host
             FillAudio(SetAll(puzzle, "PuzzlePieces", Many(8, i => At(Sprite("PuzzlePiece" + i, puzzle.transform).transform, i - 3.5f, -10f)).ToList(),
                 "PuzzlePiecesEnd", Many(8, i => At(Node("PuzzlePieceEnd" + i, puzzle.transform), i % 4 - 1.5f, i / 4)).ToList()));
             var stars = Node("Stars", normal);
+            Score("ResultScore", normal, ScoreDisplay.ScoreTypeEnum.Menu_Score); Score("ResultHighScore", normal, ScoreDisplay.ScoreTypeEnum.Menu_Panel_Highscore);
+            Score("ResultBonusCoins", bonusD, ScoreDisplay.ScoreTypeEnum.Bonus_Coins);
+            Score("ResultArcadeScore", arcadeD, ScoreDisplay.ScoreTypeEnum.Panel_Arcade_Score); Score("ResultArcadeLevel", arcadeD, ScoreDisplay.ScoreTypeEnum.Panel_Arcade_Level);
+            Score("ResultArcadeHighScore", arcadeD, ScoreDisplay.ScoreTypeEnum.Panel_Arcade_HighScore); Score("ResultArcadeHighestLevel", arcadeD, ScoreDisplay.ScoreTypeEnum.Panel_Arcade_Highest_Level);
             SetAll(lc, "mainCamera", MainCamera, "arcadeButtons", arcade.gameObject, "bonusButtons", bonus.gameObject, "completeButtons", complete.gameObject,
                 "failedButtons", failed.gameObject, "nextButton", next,
                 "DoubleCoinsButton", Btn("BonusDoubleCoinsButton", bonus, lc, "DoubleCoins"), "ClaimedButton", Obj("BonusClaimedLabel", bonus),

@@ -88,6 +88,10 @@ public class MenuJobsTests : GameTest
         Assert.Contains("DefaultRewardedVideo", printed);
         Assert.Equal(before + 35 * UserDetails.Instance.CoinMultiplier(), D.Currency);
         Assert.Equal(1f, Time.timeScale);
+        // The offer comes back three times; a fifth tap finds the panel slid off screen.
+        Run("tap DeathEarnButton", "wait 3", "tap DeathEarnButton", "wait 3", "tap DeathEarnButton", "wait 3");
+        Assert.Equal(before + 4 * 35 * UserDetails.Instance.CoinMultiplier(), D.Currency);
+        Assert.Contains("tap DeathEarnButton: off screen", Run("tap DeathEarnButton"));
     }
 
     [Fact]
@@ -220,7 +224,7 @@ public class MenuJobsTests : GameTest
         Run("wait 5");
         Assert.False(UserDetails.MusicOn);
         Assert.False(Music.isPlaying);
-        Run("tap MusicMuteButton", "wait 0.1");
+        Run("tap SettingsCogButton", "wait 1.5", "tap MusicMuteButton", "wait 0.1");
         Assert.True(UserDetails.MusicOn);
         Assert.True(Music.isPlaying);
     }
@@ -274,7 +278,7 @@ public class MenuJobsTests : GameTest
     public void J34_LegalLinksOpen()
     {
         StartWith();
-        Assert.Contains("OpenURL http://www.studio.example/termsofservice/", Run("tap TermsButton"));
+        Assert.Contains("OpenURL http://www.studio.example/termsofservice/", Run("tap SettingsCogButton", "wait 1.5", "tap TermsButton"));
         Assert.Contains("OpenURL http://www.studio.example/privacy-policy/", Run("tap PrivacyButton"));
     }
 
@@ -282,7 +286,7 @@ public class MenuJobsTests : GameTest
     public void J35_FeedbackOpensTheSupportPage()
     {
         StartWith();
-        Assert.Contains("OpenURL http://www.studio.example/support/post-a-ticket/", Run("tap FeedbackButton"));
+        Assert.Contains("OpenURL http://www.studio.example/support/post-a-ticket/", Run("tap SettingsCogButton", "wait 1.5", "tap FeedbackButton"));
     }
 
     [Fact]

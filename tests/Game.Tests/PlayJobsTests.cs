@@ -18,7 +18,7 @@ public class PlayJobsTests : GameTest
         var bits = Bits;
         for (int frame = 0; frame < 3000 && bits.Count > 0; frame++)
         {
-            if (MenuState == State.InGame_Continue) Run("tap ContinueAdButton", "wait 1");
+            if (MenuState == State.InGame_Continue) Run("wait 1", "tap ContinueAdButton", "wait 1");
             Player player = levels.Player;
             if (player == null || MenuState != State.InGame_Active) break;
             if (player.CanMove && !player.IsShielded && D.amountOfShields > 0) Run("tap ShieldButton");
@@ -83,6 +83,10 @@ public class PlayJobsTests : GameTest
         Assert.True(UserDetails.ArcadeScore > 0);
         Assert.True(Game.Scene.Levels.Player != null);
         Assert.Equal(8, Bits.Count);
+        string result = Run("tap PauseButton", "tap PauseQuitButton", "tap QuitYesButton", "wait 5", "show");
+        Assert.Contains($"ResultArcadeScore: You Scored {UserDetails.ArcadeScore}", result);
+        Assert.Contains("ResultArcadeLevel: You Reached LEVEL 2", result);
+        Assert.Contains($"ResultArcadeHighScore: HIGHSCORE {D.ArcadeHighscore}", result);
     }
 
     [Fact]
@@ -113,6 +117,8 @@ public class PlayJobsTests : GameTest
         WaitFor(State.LevelComplete);
         string shown = Run("show");
         Assert.Contains("PASSED", shown);
+        Assert.Contains($"ResultScore: SCORE {GameManager.Instance.SessionStats.score}", shown);
+        Assert.Contains($"ResultHighScore: HIGH SCORE {UserDetails.GetLevelScore(0)}", shown);
         Assert.Equal(1, D.HighestLevel);
         Assert.NotEqual(0, D.levelStars[0]);
         Assert.True(D.totalStars > 0);
@@ -153,7 +159,7 @@ public class PlayJobsTests : GameTest
 
         Run("swipe north");
         WaitFor(State.InGame_Continue);
-        Run("tap ContinueAdButton", "wait 1");
+        Run("wait 1", "tap ContinueAdButton", "wait 1");
         Assert.Equal(State.InGame_Active, MenuState);
         Assert.Equal(0, D.Currency);
         Assert.True(Game.Scene.Levels.Player != null);
