@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -59,7 +60,8 @@ namespace Host
 
         /// <summary>
         /// A start is a fresh app start: the game's static fields (flags, singletons, event listeners) go
-        /// back to the values they had at the first start in this process (tests restart in one process).
+        /// back to the values they had at the first start in this process (tests restart in one process);
+        /// a static list gets back the items it held then.
         /// </summary>
         static void ResetStatics()
         {
@@ -69,7 +71,8 @@ namespace Host
                 if (!type.ContainsGenericParameters)
                     foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if (!f.IsInitOnly && !f.IsLiteral)
-                            if (first) firstStatics[f] = f.GetValue(null);
+                            if (first) firstStatics[f] = f.GetValue(null) is IList list ? new ArrayList(list) : f.GetValue(null);
+                            else if (firstStatics[f] is ArrayList items) { var now = (IList)f.GetValue(null); now.Clear(); foreach (var item in items) now.Add(item); }
                             else f.SetValue(null, firstStatics[f]);
         }
 

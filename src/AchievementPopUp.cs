@@ -20,12 +20,20 @@ public class AchievementPopUp : MonoBehaviour
 
     private void Awake()
     {
-        // Subscribed in Awake and never removed, so a destroyed popup stays on these static
+        // Subscribed in Awake and removed in OnDestroy, so a destroyed popup leaves these static
         // events.
         LevelController.OnLevelSpawned += Show;
         LevelController.OnLevelDespawning += Hide;
         GameManager.OnRoundBegin += Hide;
         GameManager.OnRoundEnd += Hide;
+    }
+
+    private void OnDestroy()
+    {
+        LevelController.OnLevelSpawned -= Show;
+        LevelController.OnLevelDespawning -= Hide;
+        GameManager.OnRoundBegin -= Hide;
+        GameManager.OnRoundEnd -= Hide;
     }
 
     //Show achievement component
@@ -379,14 +387,14 @@ public class AchievementsManager : MonoBehaviour
     {
         ActiveAchievementIndex = 0;
         // Counts every achieved and claimed goal, not a leading run, so claims are expected in
-        // list order. Once all 40 are claimed the index equals the count and the indexing methods
-        // throw.
+        // list order. Once all 40 are claimed the last goal stays active, already claimed.
         foreach (Achievement achievement in AchievementsList)
         {
             if (achievement.Achieved && achievement.Claimed)
                 ActiveAchievementIndex++;
 
         }
+        ActiveAchievementIndex = Mathf.Min(ActiveAchievementIndex, AchievementsList.Count - 1);
     }
 
     public void IncrementAchievementsToNextLevel(bool Increment)
@@ -446,7 +454,8 @@ public class AchievementsManager : MonoBehaviour
 
     public bool GetAchieved()
     {
-        return AchievementsList[ActiveAchievementIndex].Achieved;
+        // A claimed goal (the last one, once all are claimed) offers no claim.
+        return AchievementsList[ActiveAchievementIndex].Achieved && !AchievementsList[ActiveAchievementIndex].Claimed;
     }
 
     public int GetReward()

@@ -200,8 +200,8 @@ public class CharacterSelectionUI : MonoBehaviour {
 				float delta = inputPosition - position;
 
 				// Fling speed on release. Dividing by dpi and frame time keeps it similar across
-				// devices and frame rates.
-				scrollVelocity = delta / Screen.width / Screen.dpi * scrollSpeed / Time.unscaledDeltaTime;
+				// devices and frame rates; a platform that reports no dpi counts as 160.
+				scrollVelocity = delta / Screen.width / (Screen.dpi > 0f ? Screen.dpi : 160f) * scrollSpeed / Time.unscaledDeltaTime;
 			}
 		} else {
 			inputActive = false;
@@ -407,13 +407,14 @@ public class CharacterSelectionUI : MonoBehaviour {
 			} else {
 				instance.Character = characters[i - 1];
 
-				// Slots are visited in order and a later match overwrites scroll. So the last slot
-				// that matches any of these branches decides where the carousel opens.
+				// Slots are visited in order and a later match overwrites scroll. A requested
+				// character alone decides where the carousel opens; otherwise the last slot that
+				// matches decides.
 				if (openAtSelectedCharacter != null && instance.Character == openAtSelectedCharacter) {
 					instance.IsSelected = true;
 					scroll = i * spacing;
 					transform.position = Vector3.left * scroll;
-				} else if (UserDetails.playerdetails.totalStars >= instance.Character.Price && instance.Character.PriceIsStars && !instance.Character.Unlocked) {
+				} else if (openAtSelectedCharacter == null && UserDetails.playerdetails.totalStars >= instance.Character.Price && instance.Character.PriceIsStars && !instance.Character.Unlocked) {
 					instance.IsSelected = true;
 					scroll = i * spacing;
 					transform.position = Vector3.left * scroll;

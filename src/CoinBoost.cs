@@ -32,9 +32,14 @@ public class CoinBoost : MonoBehaviour
     #region Ad Callback Listeners
     private void Awake()
     {
-        // Subscribed in Awake and never removed, so the handler stays registered across disable
-        // and enable.
+        // Subscribed in Awake and removed only in OnDestroy, so the handler stays registered
+        // across disable and enable.
         AdsHelper.OnOfferwallComplete += OnOfferwallComplete;
+    }
+
+    private void OnDestroy()
+    {
+        AdsHelper.OnOfferwallComplete -= OnOfferwallComplete;
     }
     #endregion
     private void OnEnable()
@@ -102,8 +107,8 @@ public class CoinBoost : MonoBehaviour
             StartCoroutine(ClaimRewardAnimation());
             yield return new WaitForSecondsRealtime(1f);
             // Pays out in chunks of 1 + coins/10. For 25 coins the chunks are 3, 3, 2, 2, 2, 2, …
-            // until the total is reached. Stopping the coroutine through OnDisable cuts the payout
-            // short.
+            // until the total is reached. It runs on the menu manager, so closing this screen does
+            // not cut the payout short.
             while (coins > 0)
             {
                 int removeamount = 1 + (int)(coins / 10f);
@@ -137,7 +142,7 @@ public class CoinBoost : MonoBehaviour
     {
         if (rewardAdQueued && success)
         {
-            StartCoroutine(GiveAdvertReward(credits));
+            MenuManager.Instance.StartCoroutine(GiveAdvertReward(credits));
         }
 
         // Cleared on any result, so a failed offerwall doesn't pay on a later completion.

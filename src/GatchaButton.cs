@@ -15,6 +15,11 @@ public class GatchaButton : MonoBehaviour
         MenuManager.OnCoinsBought += RefreshGatchaButton;
     }
 
+    private void OnDestroy()
+    {
+        MenuManager.OnCoinsBought -= RefreshGatchaButton;
+    }
+
     private void RefreshGatchaButton()
     {
         if (UserDetails.playerdetails == null)

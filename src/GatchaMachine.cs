@@ -42,6 +42,7 @@ public class GatchaMachine : MonoBehaviour
     bool gatchaInProgress;
     bool redeemed;
     bool freeGatchaAvailable;
+    Action onCoinsBought;
 
     CharacterManager.Character characterToUnlock;
 
@@ -279,7 +280,8 @@ public class GatchaMachine : MonoBehaviour
 
     void BeginFadeOut()
     {
-        PreGatchaReset();
+        // The visuals are restored with the reset, once the overlay covers the machine.
+        Timer.In(0.5f, PreGatchaReset);
 
         overlay.SetBool("fade", true);
         
@@ -432,7 +434,7 @@ public class GatchaMachine : MonoBehaviour
 
         // After a coin purchase the affordability display is refreshed, except mid-play, when a
         // reset would drop the pending prize.
-        MenuManager.OnCoinsBought += () => 
+        MenuManager.OnCoinsBought += onCoinsBought = () => 
         {
             // Check to see if we should recheck resources
             if (!gatchaInProgress)
@@ -445,6 +447,11 @@ public class GatchaMachine : MonoBehaviour
 
         // Starts hidden; OnEnable resets the machine each time it is opened.
         this.gameObject.SetActive(false);
+    }
+
+    void OnDestroy()
+    {
+        MenuManager.OnCoinsBought -= onCoinsBought;
     }
 
     void OnEnable()

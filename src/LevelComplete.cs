@@ -217,6 +217,11 @@ public class LevelComplete : MonoBehaviour
         gameObject.SetActive(false);
     }
 
+    private void OnDestroy()
+    {
+        AdsHelper.OnRewardVideoComplete -= OnRewardVideoComplete;
+    }
+
     /// <summary>
     /// Resetting DoubleCheckPrevention and CheckedForcedAd here makes the next Show record progress
     /// and check forced ads again.
@@ -408,8 +413,8 @@ public class LevelComplete : MonoBehaviour
             ActivateArcadeButtons();
 
     
-            // Guards one-time work for this showing: the high score is compared and stored only
-            // once even if the screen is rebuilt.
+            // Guards one-time work for this showing: the high score is compared and stored, and
+            // the run's end is recorded, only once even if the screen is rebuilt.
             if (DoubleCheckPrevention)
             {
                 if (UserDetails.ArcadeScore > UserDetails.playerdetails.ArcadeHighscore) //If new highscore
@@ -426,6 +431,11 @@ public class LevelComplete : MonoBehaviour
                     // Shrinks the high-score display when no new record was set.
                     HighScorePulse.transform.localScale = new Vector3(0.8f, 0.8f, 1.0f);
                 }
+                AnalyticsHelper.Instance.Event("Ended_Arcade", new Dictionary<string, object>()
+                    {
+                        {"Level",UserDetails.ArcadeLevel},
+                        {"Score", UserDetails.ArcadeScore}
+                    });
                 DoubleCheckPrevention = false;
             }
             if (UserDetails.ArcadeLevel > UserDetails.playerdetails.ArcadeHighestLevel)
@@ -436,11 +446,6 @@ public class LevelComplete : MonoBehaviour
             gameOverText.text = "Game\nOver";
             levelText.color = Color.clear;
             completeText.color = Color.clear;
-            AnalyticsHelper.Instance.Event("Ended_Arcade", new Dictionary<string, object>()
-                {
-                    {"Level",UserDetails.ArcadeLevel},
-                    {"Score", UserDetails.ArcadeScore}
-                });
         }
         else
         {
@@ -552,9 +557,9 @@ public class LevelComplete : MonoBehaviour
                     }
                     UserDetails.SetLevelScore(sessionStats.level, sessionStats.score);
 
-                    // Levels beyond the last index are skipped. NextLevelLockedByStars changes
-                    // only for a next level that needs a character; otherwise it keeps its last
-                    // value.
+                    // Levels beyond the last index are skipped. NextLevelLockedByStars is set
+                    // only for a next level that needs another character; any other next level
+                    // clears it.
                     if (GameManager.Instance.Levels.Length > sessionStats.level + 1)
                     {
                         var level = GameManager.Instance.Levels[sessionStats.level + 1];
@@ -562,7 +567,7 @@ public class LevelComplete : MonoBehaviour
                         {
                             NextLevelLockedByStars = true;
                         }
-                        else if (level.RequiresCharacter && CharacterManager.Instance.CurrentCharacter.CharacterID == level.CharacterID)
+                        else
                         {
                             NextLevelLockedByStars = false;
                         }

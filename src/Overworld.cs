@@ -236,9 +236,9 @@ public class Overworld : MonoBehaviour
 
 		scroll = level * spawnSpacing;
 
-		// Upper scroll limit from the tile count minus the visible tile span, so the end of the
-		// path is not scrolled past.
-		float magic = this.tiles.Count - 1 - Mathf.Floor(Mathf.Sqrt(Mathf.Pow(cameraSize * 2.0f / cameraSkew, 2.0f) * 0.5f) / 0.5f) + 5;
+		// Upper scroll limit from the tile count, less the bonus branch tiles and the visible tile
+		// span, the same limit Update keeps, so the end of the path is not scrolled past.
+		float magic = this.tiles.Count - ( spawnSpacing * 10 ) - 1 - Mathf.Floor(Mathf.Sqrt(Mathf.Pow(cameraSize * 2.0f / cameraSkew, 2.0f) * 0.5f) / 0.5f) + 5;
 
 		scroll = Mathf.Clamp(scroll, 0f, magic);
 
@@ -364,7 +364,8 @@ public class Overworld : MonoBehaviour
 				}
 
 				// Convert our pixel per second delta into an inches per second multiplied by a speed setting. Just for control configuration settings.
-				scrollVelocity = -((Input.mousePosition.y - previous) / Screen.dpi) * scrollSpeed / Time.unscaledDeltaTime;
+				// A platform that reports no dpi counts as 160.
+				scrollVelocity = -((Input.mousePosition.y - previous) / (Screen.dpi > 0f ? Screen.dpi : 160f)) * scrollSpeed / Time.unscaledDeltaTime;
 
 				isScrolling = false;
 			}

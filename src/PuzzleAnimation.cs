@@ -74,18 +74,22 @@ public class PuzzleAnimation : MonoBehaviour
 
     public void TweenOffScreen()
     {
-        // shownAd makes repeated calls do nothing until OnEnable or OnDisable clears it.
+        // shownAd makes repeated calls do nothing until OnEnable clears it.
         if(!shownAd)
         {
             shownAd = true;
             Go.to(transform, .3f, new GoTweenConfig().localPosition(new Vector3(20, -1, 0)).setEaseType(GoEaseType.SineIn));
-            // Disabling runs OnDisable, which puts the pieces back to their start positions.
+            // Disabling leaves the finished puzzle whole while it slides away (see OnDisable); the
+            // next enable puts the pieces back to their start positions.
             enabled = false;
         }
     }
 
     void OnDisable()
     {
+        // The slide off screen disables this as it starts; the pieces stay put until OnEnable.
+        if(shownAd)
+            return;
         // Snaps the group back so the next showing starts from the same layout.
         transform.localPosition = new Vector3(1, -1, 0);
         shownAd = false;

@@ -62,13 +62,15 @@ public class RateMe : MonoBehaviour
         PlayerPrefs.SetString("RateMeTimer", PopUpTime.ToBinary().ToString());
     }
 
+    private Timer.Handle popUpTimer;
+
     void Update()
     {
-        // This runs every frame while the condition holds, so each frame queues another open; it
-        // relies on the panel setting PopUpActivated to stop it.
-        if(!MenuManager.Instance.PopUpActivated && UserDetails.playerdetails.HighestLevel >= 5 && !Disabled && Triggered && !MenuManager.Instance.PopUpActivated && MenuManager.Instance.MenuState == MenuManager.MenuStateEnum.LevelComplete)
+        // This runs every frame while the condition holds; only one open is queued at a time, and
+        // the panel setting PopUpActivated stops further ones.
+        if(!MenuManager.Instance.PopUpActivated && UserDetails.playerdetails.HighestLevel >= 5 && !Disabled && Triggered && !MenuManager.Instance.PopUpActivated && MenuManager.Instance.MenuState == MenuManager.MenuStateEnum.LevelComplete && (popUpTimer == null || popUpTimer.IsDone))
         {
-            Timer.In(1, RateMePopUp.OpenPanelPressed); // give it a little bit of time to breath so it doesn't feel so spammy
+            popUpTimer = Timer.In(1, RateMePopUp.OpenPanelPressed); // give it a little bit of time to breath so it doesn't feel so spammy
         }
 
         if(!Triggered && !Disabled)

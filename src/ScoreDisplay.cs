@@ -52,6 +52,8 @@ public class ScoreDisplay : MonoBehaviour
 
     void Start()
     {
+        // Seeding the coin count here stops a pulse on the first frame.
+        previouscoins = UserDetails.playerdetails.Currency;
         // With no shields, previousshields stays 0 and the sprite is not set until the count
         // changes.
         if(ScoreType == ScoreTypeEnum.AmountOfShields)
@@ -64,8 +66,6 @@ public class ScoreDisplay : MonoBehaviour
             {
                 sprite.SetSprite("Shield");
                 previousshields = UserDetails.playerdetails.amountOfShields;
-                // Seeding the coin count here stops a pulse on the first frame.
-                previouscoins = UserDetails.playerdetails.Currency;
             }
         }
     }
@@ -126,7 +126,8 @@ public class ScoreDisplay : MonoBehaviour
                 score.text = string.Format("HIGH SCORE {0}", UserDetails.playerdetails.ArcadeHighscore);
                 break;
             case ScoreTypeEnum.Menu_Arcade_Level:
-                score.text = string.Format("HIGHEST LEVEL {0}", UserDetails.playerdetails.ArcadeHighestLevel);
+                // Arcade levels are zero-based, so 0 is shown as level 1, as on the end panel.
+                score.text = string.Format("HIGHEST LEVEL {0}", UserDetails.playerdetails.ArcadeHighestLevel + 1);
                 break;
             case ScoreTypeEnum.Panel_Arcade_Score:
                 score.text = "You Scored " + UserDetails.ArcadeScore;

@@ -82,7 +82,8 @@ public class ScorePulse : MonoBehaviour
 
     public void RepeatedScaleUp(AbstractGoTween tween)
     {
-        Go.to(ScoreToScale, Speed, AutoPulse ? new GoTweenConfig().scale(ScaleToSize).setEaseType(GoEaseType.ExpoIn).onComplete(ScaleDown) : new GoTweenConfig().scale(ScaleToSize).setEaseType(GoEaseType.ExpoIn));
+        // With AutoPulse cleared the loop ends at the rest scale instead of scaling up again.
+        Go.to(ScoreToScale, Speed, AutoPulse ? new GoTweenConfig().scale(ScaleToSize).setEaseType(GoEaseType.ExpoIn).onComplete(ScaleDown) : new GoTweenConfig().scale(Scale).setEaseType(GoEaseType.ExpoIn));
     }
 
     public void PulseOut(float pulsescale = 1.3f)

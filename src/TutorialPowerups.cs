@@ -157,7 +157,9 @@ public class TutorialPowerups : ITutorial {
 		enemyAnimator.Play ("FrontMove");
 		powerup.gameObject.SetActive(false);
 		powerup.transform.localPosition = new Vector3(0.0f, 0.0f, 1.0f);
+		Go.killAllTweensWithTarget (shieldHand);
 		shield.SetActive(false);
+		Go.killAllTweensWithTarget (timerHand);
 		timerWidget.gameObject.SetActive(false);
 		coin1.SetActive(false);
 		coin2.SetActive(false);

@@ -40,13 +40,13 @@ public class TutorialTimerWidget : MonoBehaviour {
 		var color = 
 			(Paused ? Color.green :
 				(CurrentTime / TotalTime < 0.2f) ? Color.red : Color.white);
-		// Capped at length minus one so fuseInstances[count] stays in range; with 10 elements and
-		// 55% left count is 5. A fuseCount of zero makes the final index fail.
-		var count = Mathf.Clamp(Mathf.FloorToInt(fuseCount * Mathf.Clamp01(CurrentTime / TotalTime)), 0, fuseInstances.Length-1);
+		// Capped at the length, so a full timer shows every element; with 10 elements and 55% left
+		// count is 5. The flame sits one step past the last lit element.
+		var count = Mathf.Clamp(Mathf.FloorToInt(fuseCount * Mathf.Clamp01(CurrentTime / TotalTime)), 0, fuseInstances.Length);
 		for(int i = 0; i < fuseInstances.Length; i++) {
 			fuseInstances [i].SetActive (i < count);
 			fuseInstances [i].GetComponent<tk2dSprite> ().color = color;
 		}
-		fire.localPosition = fuseInstances[count].transform.localPosition;
+		fire.localPosition = character.localPosition + (fuseSpacing * (count + 1));
 	}
 }

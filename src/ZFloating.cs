@@ -43,6 +43,7 @@ public class ZFloating : MonoBehaviour {
         if (this.Manager.MenuState != MenuManager.MenuStateEnum.Menu_Main)
         {
             Go.killAllTweensWithTarget(transform);
+            Go.killAllTweensWithTarget(GetComponent<tk2dTextMesh>());
             Destroy(gameObject);
         }
     }

@@ -17,10 +17,13 @@ public class ZZZSpawner : MonoBehaviour {
 
 	public void ActivateSpawner()
 	{
-		// Avoids a second coroutine while one is running; DeActivateSpawner ends the loop at its
-		// next check.
+		// Avoids a second coroutine while one is running; a loop that DeActivateSpawner has not yet
+		// ended at its next check is stopped first.
 		if(!Spawn)
-		StartCoroutine (SpawnZ ());
+		{
+			StopAllCoroutines ();
+			StartCoroutine (SpawnZ ());
+		}
 	}
 
 	public void DeActivateSpawner()

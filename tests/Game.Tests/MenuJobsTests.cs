@@ -66,6 +66,17 @@ public class MenuJobsTests : GameTest
         Assert.True(AchievementsManager.AchievementsList[0].Claimed);
         Assert.Equal(1, AchievementsManager.Instance.ActiveAchievementIndex);
         Assert.Null(Find("ClaimButton"));
+
+        // Claiming the last goal leaves every goal claimed; the goals go on without a claim.
+        var names = AchievementsManager.AchievementsList.Select(a => a.Name).ToList();
+        Run("quit");
+        StartWith(names.SelectMany(n => new (string, object)[] { (n + "Achieved", "True"), (n + "Claimed", n == names[^1] ? "False" : "True") }).ToArray());
+        Run("tap PlayButton", "wait 9");
+        int coins = D.Currency;
+        string printed = Run("tap ClaimButton", "wait 2", "tap LevelPlay", "swipe north", "wait 2", "show");
+        Assert.DoesNotContain("Exception", printed);
+        Assert.Equal(coins + 150 * UserDetails.Instance.CoinMultiplier(), D.Currency);
+        Assert.Null(Find("ClaimButton"));
     }
 
     [Fact]
@@ -293,9 +304,12 @@ public class MenuJobsTests : GameTest
     public void J36_RateMePromptOnResultScreen()
     {
         StartWith(("HighestLevel", 5));
-        PlayBonusToResult();
+        Run("tap Map", "tap BonusLevel-1", "tap LevelPlay", "wait 3", "swipe north");
+        for (int i = 0; i < 500 && Find("RateMePopUpPanel") == null; i++) Run("wait 0.05");
+        Assert.Equal(MenuManager.MenuStateEnum.LevelComplete, MenuState);
         Assert.Contains("RateMePopUpPanel", Run("show"));
         Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=", Run("tap RateYesButton"));
+        // The prompt was opened once: it does not come back after the answer.
         Assert.DoesNotContain("RateMePopUpPanel", Run("wait 2", "show"));
         Assert.Equal(1, PlayerPrefs.GetInt("RateMeDisabled"));
     }

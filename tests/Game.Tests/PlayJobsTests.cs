@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -123,6 +124,13 @@ public class PlayJobsTests : GameTest
         Assert.NotEqual(0, D.levelStars[0]);
         Assert.True(D.totalStars > 0);
         Assert.Equal(1, PlayerPrefs.GetInt("HighestLevel"));
+
+        // The finished puzzle slides off whole: its pieces stay on their end spots.
+        Run("wait 3");
+        var puzzle = UnityEngine.Object.FindObjectOfType<PuzzleAnimation>();
+        var pieces = (List<Transform>)SceneBuilder.Get(puzzle, "PuzzlePieces");
+        var ends = (List<Transform>)SceneBuilder.Get(puzzle, "PuzzlePiecesEnd");
+        for (int i = 0; i < 8; i++) Assert.True(Vector3.Distance(ends[i].localPosition, pieces[i].localPosition) < 0.01f, "piece " + i);
     }
 
     [Fact]
@@ -228,7 +236,14 @@ public class PlayJobsTests : GameTest
     [Fact]
     public void J11_NextGoesFromPassedLevel1ToLevel2()
     {
-        StartWith();
+        // Level 5 needs the star character, so passing level 4 with another one greys NEXT out;
+        // passing level 1 afterwards offers level 2 again.
+        StartWith(("HighestLevel", 3), ("Shields", 99));
+        PlayStory(4);
+        CollectBits(fruits: 1);
+        WaitFor(State.LevelComplete);
+        Assert.Contains("tap NextButton: button is disabled", Run("wait 1", "tap NextButton"));
+        Run("tap CompleteBackButton", "wait 1");
         PlayStory();
         CollectBits(fruits: 1);
         WaitFor(State.LevelComplete);

@@ -218,6 +218,10 @@ public class RulesTests : GameTest
         Boot();
         var menu = Scene.Menu;
         D.Currency = 100;
+        D.totalStars = 3; // the star character could be unlocked, yet the carousel opens at the one asked for
+        menu.CharacterSelectButtonPressedForSpecificCharacter(Character("coinbomb"));
+        Assert.Contains("CharacterNameText: Coin Bomb", Run("wait 0.5", "show"));
+        Run("tap CharacterHomeButton");
         D.totalStars = 2;
         menu.CharacterSelectButtonPressedForSpecificCharacter(Character("starbomb"));
         Run("wait 0.5", "tap CharacterBuyButton");
