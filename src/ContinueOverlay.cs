@@ -75,8 +75,6 @@ public class ContinueOverlay : MonoBehaviour {
         gameManager.levelController.ClearPowerupsOnly();
         gameManager.levelController.SpawnPowerups();
         gameManager.levelTimer.SetTimer();
-
-        AnalyticsHelper.Instance.Event("Continue_Advert");
     }
     #endregion
 
@@ -105,7 +103,10 @@ public class ContinueOverlay : MonoBehaviour {
     {
         // Only rewards videos finished while this prompt is up, because the handler is global.
         if(MenuManager.Instance.MenuState == MenuManager.MenuStateEnum.InGame_Continue && success)
+        {
             Continue();
+            AnalyticsHelper.Instance.Event("Continue_Advert");
+        }
     }
 
     private void TweenUp (AbstractGoTween tween)
@@ -125,6 +126,12 @@ public class ContinueOverlay : MonoBehaviour {
     {
         MenuManager.OnMenuStateChanged += OnMenuStateChanged;
         AdsHelper.OnRewardVideoComplete += OnRewardVideoComplete;
+    }
+
+    private void OnDestroy ()
+    {
+        MenuManager.OnMenuStateChanged -= OnMenuStateChanged;
+        AdsHelper.OnRewardVideoComplete -= OnRewardVideoComplete;
     }
 
 	private void Update() {
@@ -162,12 +169,11 @@ public class ContinueOverlay : MonoBehaviour {
 		// hide option while panels animate
 		ContinueCollider.enabled = false;
 		AdCollider.enabled = false;
+		Go.killAllTweensWithTarget(CountDownDisplay.transform);
 
         // If the whole object went inactive, the slide-out tweens are skipped.
         if(gameObject.activeInHierarchy == false)
             return;
-		
-		Go.killAllTweensWithTarget(CountDownDisplay.transform);
 
 		Go.to(ContinuePanel.transform, 0.35f, new GoTweenConfig().position(new Vector3(28.0f, this.ContinuePanel.transform.position.y, this.ContinuePanel.transform.position.z)).setEaseType(GoEaseType.QuadInOut));
 		// Only panels that slid in, so now sit to the right of x = -25, are animated back out.

@@ -28,9 +28,14 @@ public class DeathOverlay : MonoBehaviour
 
     private void Awake()
     {
-        // This is subscribed in Awake and never removed, so the handler stays attached after this
-        // object is destroyed.
+        // This is subscribed in Awake and removed in OnDestroy, so the handler stays attached for
+        // the object's lifetime.
         AdsHelper.OnRewardVideoComplete += OnRewardVideoComplete;
+    }
+
+    private void OnDestroy()
+    {
+        AdsHelper.OnRewardVideoComplete -= OnRewardVideoComplete;
     }
 
     private void OnEnable()

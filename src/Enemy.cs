@@ -249,8 +249,9 @@ public class Enemy : MonoBehaviour,ILevelPosition
         }
         else {
             // Campaign adds 0.1575 per 20 levels, capped at 4 steps, e.g. level index 59 gives
-            // (59+1)/20 = 3, +0.4725; from index 79 on the bonus stays at +0.63.
-            int probLevel = (GameManager.Instance.CurrentLevel + 1) / 20;
+            // (59+1)/20 = 3, +0.4725; from index 79 on the bonus stays at +0.63. Without a
+            // GameManager there is no level and no bonus.
+            int probLevel = GameManager.Instance == null ? 0 : (GameManager.Instance.CurrentLevel + 1) / 20;
             if (probLevel > 4)
             {
                 probLevel = 4;

@@ -10,6 +10,7 @@ public class ExplosionColours : MonoBehaviour
     /// </summary>
     public void SetColors(Color color1, Color color2) {
         ParticleSystem.MainModule psmain = particles.main;
+        gradient.mode = ParticleSystemGradientMode.TwoColors;
         gradient.colorMin = color1;
         gradient.colorMax= color2;
         psmain.startColor = gradient;

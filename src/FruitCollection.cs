@@ -103,12 +103,13 @@ public class FruitCollection : MonoBehaviour
         {
             Transform t = fruits[reshuffled[i]].transform;
 
+            // Coins are paid here, not in the tween's completion, so killing the tweens first, for
+            // example by Hide at round end, loses no fruit's coins.
+            UserDetails.playerdetails.Currency += coinsToRewardPerFruitOnFullSet;
+            UserDetails.playerdetails.PiggyBankCoins += coinsToRewardPerFruitOnFullSet;
+
             Go.to(t, successDuration, new GoTweenConfig().scale(scaleSize, false).setEaseType(GoEaseType.BackOut).setDelay(i * successTimeOffset).onComplete(tween =>
             {
-                // Coins are paid in each tween's completion. If the tweens are killed first, for
-                // example by Hide at round end, that fruit's coins are never paid.
-                UserDetails.playerdetails.Currency += coinsToRewardPerFruitOnFullSet;
-                UserDetails.playerdetails.PiggyBankCoins += coinsToRewardPerFruitOnFullSet;
                 Go.to(t, successDuration, new GoTweenConfig().scale(1.0f, false).setEaseType(GoEaseType.BackOut).setDelay(scaleDelay));
             }));
         }

@@ -109,6 +109,13 @@ public class FuseCharacter : MonoBehaviour
 
         if (player.IsCrazy)
         {
+            // Crazy wins over worried, so a running glow loop stops as it would in IsWorried.
+            if (DoingGlow == true)
+            {
+                DoingGlow = false;
+                Go.killAllTweensWithTarget(animations.Sprite);
+                animations.Sprite.color = Color.white;
+            }
             animations.Play("CrazyFront");
         }
         else if (IsWorried())

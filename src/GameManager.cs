@@ -623,7 +623,7 @@ public class GameManager : MonoBehaviour
         PopUpText scoreText = Instantiate<PopUpText>(bonusTimePrefab);
 
         scoreText.transform.position = position;
-        scoreText.SetText("+1");
+        scoreText.SetText(text);
         yield return null;
     }
 

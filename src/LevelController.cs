@@ -925,10 +925,11 @@ public class LevelController : MonoBehaviour
             // the list gets its real colour and becomes collectable, so bits must be taken in list
             // order.
             bit.SetCollectable(false);
-            bit.transform.position = new Vector3(bit.transform.position.x,
-                bit.transform.position.y + 0.5f, bit.transform.position.z);
             bit.GetIcon().GetComponent<Renderer>().material.SetColor("_Color", new Color(0.5f, 0.5f, 0.5f, 0.75f));
             PositionCollectable(bit, j < spawns.Length ? spawns[j] : GetFreePosition());
+            // Raised half a unit once it stands on its cell.
+            bit.transform.position = new Vector3(bit.transform.position.x,
+                bit.transform.position.y + 0.5f, bit.transform.position.z);
 
             // Track bits.
             bits.Add(bit);
@@ -1198,9 +1199,11 @@ public class LevelController : MonoBehaviour
         // Schedule enemy respawn if in story mode.
         if (GameManager.Instance.sessionStats.level >= 0 || UserDetails.ARCADEMODE)
         {
+            // The level is taken now, so a respawn due after the level changed is dropped.
+            int level = GameManager.Instance.CurrentLevel;
             Timer.In(5f, () =>
             {
-                RespawnEnemiesMidGame(enemy, GameManager.Instance.CurrentLevel);
+                RespawnEnemiesMidGame(enemy, level);
             });
         }
 
@@ -1406,7 +1409,7 @@ public class LevelController : MonoBehaviour
 
             if (this.PowerUpSpawning != null)
             {
-                this.PowerUpSpawning = null;
+                StopCoroutine(this.PowerUpSpawning);
             }
 
             this.PowerUpSpawning = StartCoroutine(DelayPowerUpSpawn(8f, GameManager.Instance.CurrentLevel));
@@ -1423,7 +1426,7 @@ public class LevelController : MonoBehaviour
 
         if (this.PowerUpSpawning != null)
         {
-            this.PowerUpSpawning = null;
+            StopCoroutine(this.PowerUpSpawning);
         }
 
         this.PowerUpSpawning = StartCoroutine(DelayPowerUpSpawn(inSeconds, GameManager.Instance.CurrentLevel));

@@ -67,6 +67,13 @@ public class LevelCountDisplay : MonoBehaviour
         GameManager.OnRoundBegin += Hide;
     }
 
+    private void OnDestroy()
+    {
+        LevelController.OnLevelSpawned -= Show;
+        LevelController.OnLevelDespawning -= Hide;
+        GameManager.OnRoundBegin -= Hide;
+    }
+
     private void Update()
     {
         // Hides the display once the player moves.

@@ -170,6 +170,7 @@ public class LevelTimer : MonoBehaviour
     {
         GameManager.OnRoundBegin -= OnRoundBegin;
         GameManager.OnRoundEnd -= OnRoundEnd;
+        Player.OnShieldApplied -= CancelTimerEarly;
     }
 
     // Update is called once per frame
@@ -240,7 +241,8 @@ public class LevelTimer : MonoBehaviour
             }
 
             // In roughly the last six seconds the fuse and text turn red and the text starts
-            // pulsing; PulsingTimer stops a second pulse loop from starting on later notches.
+            // pulsing; PulsingTimer stops a second pulse loop from starting on later notches, and
+            // none starts once time is up.
             if (GameTimer <= 5.9f)
             {
                 Stable = false;
@@ -249,7 +251,7 @@ public class LevelTimer : MonoBehaviour
                     sprite.color = new Color(0xff / 255f, 0x2d / 255f, 0x2d / 255f);
                 }
                 TimerDisplayText.color = new Color(0xff / 255f, 0x2d / 255f, 0x2d / 255f);
-                if (!PulsingTimer)
+                if (!PulsingTimer && UserDetails.PlayerMoved)
                     PulseScale();
                 // unstabelize
             }

@@ -9,17 +9,19 @@ public class SwipingHand : MonoBehaviour
 	private Vector3 relativeEndPosition;
 
 	private Renderer _renderer;
+
+	private System.Action<Player> onPlayerDespawn, onPlayerReceivedInput;
 	
 	private void Awake()
 	{
 		// Subscribed in Awake rather than OnEnable so the hint can still be switched on while
-		// inactive.
-		Player.OnPlayerDespawn += player =>
+		// inactive; OnDestroy removes them.
+		Player.OnPlayerDespawn += onPlayerDespawn = player =>
 		{
 			gameObject.SetActive(false);
 		};
 		Player.OnPlayerSpawned += CheckSetActive;
-		Player.OnPlayerReceivedInput += player =>
+		Player.OnPlayerReceivedInput += onPlayerReceivedInput = player =>
 		{
 			gameObject.SetActive(false);
 		};
@@ -40,6 +42,13 @@ public class SwipingHand : MonoBehaviour
 		gameObject.SetActive(true);
 	}
 	
+	private void OnDestroy()
+	{
+		Player.OnPlayerDespawn -= onPlayerDespawn;
+		Player.OnPlayerSpawned -= CheckSetActive;
+		Player.OnPlayerReceivedInput -= onPlayerReceivedInput;
+	}
+
 	private void OnDisable()
 	{
 		Go.killAllTweensWithTarget(transform);

@@ -237,8 +237,8 @@ public class WordCollectionUI : MonoBehaviour
         {
             char[] wordCollected = this.gameManager.sessionStats.wordCollected.ToCharArray();
             // Every collected slot is refreshed and pulsed again on each pickup, not just the
-            // newest one.
-            for (int i = 0; i < wordCollected.Length; i++)
+            // newest one; letters past the last slot get none.
+            for (int i = 0, n = Mathf.Min(wordCollected.Length, letters.Length); i < n; i++)
             {
                 SetLetterMesh(this.letters[i], wordCollected[i]);
 

@@ -24,6 +24,9 @@ namespace UnityEngine
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }
 
+    /// <summary>A default gradient is one colour (colorMax); TwoColors picks between colorMin and colorMax.</summary>
+    public enum ParticleSystemGradientMode { Color, TwoColors }
+
     public class ParticleSystem : Component
     {
         [Serializable]
@@ -36,6 +39,7 @@ namespace UnityEngine
         [Serializable]
         public struct MinMaxGradient
         {
+            public ParticleSystemGradientMode mode { get; set; }
             public Color colorMin { get; set; }
             public Color colorMax { get; set; }
         }
